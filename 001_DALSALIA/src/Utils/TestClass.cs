@@ -1,0 +1,12 @@
+namespace DALSALIA.Utils
+{
+    /// <summary>
+    /// Has only an empty constructor.
+    /// </summary>
+    public class TestClass
+    {
+        public TestClass()
+        {
+        }
+    }
+}
