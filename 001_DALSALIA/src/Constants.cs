@@ -374,6 +374,8 @@ namespace DALSALIA
             public const string TIP_FACEBOOK_PAGE_ID = "https://www.facebook.com/exampleschoolofficial/";
             public const string TIP_TWITTER_PAGE_ID = "https://twitter.com/exampleschoolofficial";
             public const string TIP_WEBSITE = "https://www.school.example/?q=news";
+            public const string SCHOOL_HYMN = "https://www.school.example/?q=hymn";
+            public const string SCHOOL_MARCH = "https://www.school.example/?q=march";
 
             /// <summary>
             /// Unlike the const members around them, these three are mutable static fields. Code

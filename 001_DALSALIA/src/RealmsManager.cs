@@ -140,9 +140,9 @@ namespace DALSALIA
         {
             using (var transaction = _realm.BeginWrite())
             {
-                if (updateType == Mode.Edit)
+                if (updateType == Mode.Batch)
                 {
-                    // Edit mode ignores the passed object and sets IsSelected on every pre-advised
+                    // Batch mode ignores the passed object and sets IsSelected on every pre-advised
                     // course of the current student at once.
                     var temp = GetPreAdvisedCourses(false);
                     foreach (var resource in temp)

@@ -6,7 +6,7 @@ using DALSALIA.Models;
 using DALSALIA.ViewModels;
 using Xamarin.Forms;
 
-namespace DALSALIA.Database
+namespace DALSALIA.ViewModels
 {
     /// <summary>
     /// One term's group of course grades, bound as a single list; most members read

@@ -20,6 +20,8 @@ namespace DALSALIA.Services
     /// </summary>
     public class ApiManager : INotifyPropertyChanged
     {
+        // The models are read with Json.NET, as their JsonProperty names say.
+        static readonly RefitSettings settings = new RefitSettings(new NewtonsoftJsonContentSerializer());
         public IUserDialogs _userDialogs = UserDialogs.Instance;
         public IConnectivity connectivity = CrossConnectivity.Current;
         private bool _isConnected;
@@ -71,7 +73,7 @@ namespace DALSALIA.Services
                 BaseAddress = new Uri(Constants.Endpoint.ROOT_URL),
             };
 
-            var api = RestService.For<IApiHandler>(httpClient);
+            var api = RestService.For<IApiHandler>(httpClient, settings);
 
             var host = await api.GetHost(param);
 
@@ -81,7 +83,7 @@ namespace DALSALIA.Services
         public async Task<GradesSummaryResponse> GetGradesSummaries(Dictionary<string, object> param, CancellationToken token = default(CancellationToken))
         {
 
-            var gradeSummaries = await RestService.For<IApiHandler>(Constants.GetHost()).GradeSummaries(param);
+            var gradeSummaries = await RestService.For<IApiHandler>(Constants.GetHost(), settings).GradeSummaries(param);
 
             // Round-trips the loosely typed result through JSON so GradesSummaryResponse.FromJson
             // can parse it.
@@ -92,56 +94,56 @@ namespace DALSALIA.Services
 
         public async Task<object> GetThatBlock(Dictionary<string, object> param)
         {
-            var block = await RestService.For<IApiHandler>(Constants.GetHost()).AvailableBlockSections(param);
+            var block = await RestService.For<IApiHandler>(Constants.GetHost(), settings).AvailableBlockSections(param);
 
             return block;
         }
 
         public async Task<List<object>> SubmitIssue(Dictionary<string, object> param)
         {
-            var issue = await RestService.For<IApiHandler>(Constants.GetHost()).SubmitIssue(param);
+            var issue = await RestService.For<IApiHandler>(Constants.GetHost(), settings).SubmitIssue(param);
 
             return issue;
         }
 
         public async Task<List<object>> SaveSections(Dictionary<string, object> param)
         {
-            var schedule = await RestService.For<IApiHandler>(Constants.GetHost()).SaveTransaction(param);
+            var schedule = await RestService.For<IApiHandler>(Constants.GetHost(), settings).SaveTransaction(param);
 
             return schedule;
         }
 
         public async Task<List<StudentModel>> FacebookLogin(Dictionary<string, object> param)
         {
-            var login = await RestService.For<IApiHandler>(Constants.GetHost()).LogInWithFacebookID(param);
+            var login = await RestService.For<IApiHandler>(Constants.GetHost(), settings).LogInWithFacebookID(param);
 
             return login;
         }
 
         public async Task<FacebookResponseModel> LinkToFacebook(Dictionary<string, object> param)
         {
-            var login = await RestService.For<IApiHandler>(Constants.GetHost()).UpdateFacebookId(param);
+            var login = await RestService.For<IApiHandler>(Constants.GetHost(), settings).UpdateFacebookId(param);
 
             return login;
         }
 
         public async Task<FacebookResponseModel> UnlinkFacebook(Dictionary<string, object> param)
         {
-            var login = await RestService.For<IApiHandler>(Constants.GetHost()).UnlinkFacebook(param);
+            var login = await RestService.For<IApiHandler>(Constants.GetHost(), settings).UnlinkFacebook(param);
 
             return login;
         }
 
         public async Task<bool> CheckSectionCode(Dictionary<string, object> param)
         {
-            var response = await RestService.For<IApiHandler>(Constants.GetHost()).CheckSectionCode(param);
+            var response = await RestService.For<IApiHandler>(Constants.GetHost(), settings).CheckSectionCode(param);
 
             return response;
         }
 
         public async Task<List<AssessedAmountModel>> GetAssessedAmount(Dictionary<string, object> param)
         {
-            var assessed = await RestService.For<IApiHandler>(Constants.GetHost()).AssessedAmount(param);
+            var assessed = await RestService.For<IApiHandler>(Constants.GetHost(), settings).AssessedAmount(param);
 
             return assessed;
         }
@@ -167,7 +169,7 @@ namespace DALSALIA.Services
 
                 BaseAddress = new Uri(Constants.GetHost()),
 
-            });
+            }, settings);
 
             // Picks the endpoint by exact type match, so subclasses of these models never match.
             // Any unlisted T falls through to null. The token reaches only the grades and grade
@@ -220,7 +222,7 @@ namespace DALSALIA.Services
 
             if (dtype.Equals(typeof(IssueModel)))
             {
-                host = RestService.For<IApiHandler>(Constants.GetHost());
+                host = RestService.For<IApiHandler>(Constants.GetHost(), settings);
                 return (IEnumerable<T>)(object)await host.Issues(param);
             }
 

@@ -1,6 +1,4 @@
 using DALSALIA.Models;
-using DALSALIA.Services.APIHandlers;
-using DALSALIA.Services.Controllers;
 using Refit;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -99,7 +99,7 @@ namespace DALSALIA.Utils
                 Crashes.TrackError(x);
                 PageDialog.Toast(" Update Cancelled");
             }
-            catch (System.Net.Http.HttpRequestException hX)
+            catch (Refit.ApiRequestException hX)
             {
                 PageDialog.Toast("Please check your internet connection", TimeSpan.FromSeconds(5));
                 Crashes.TrackError(hX);

@@ -2,7 +2,6 @@ using System;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using DALSALIA.Contracts;
-using DALSALIA.Interfaces;
 using DALSALIA.Models;
 using DALSALIA.Utils;
 using DALSALIA.Views;

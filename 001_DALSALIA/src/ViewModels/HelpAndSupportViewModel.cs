@@ -240,7 +240,7 @@ namespace DALSALIA.ViewModels
                 Crashes.TrackError(e);
                 await parent.DisplayAlert("Transaction Failed","Can't Connect to the Server", "Ok");
             }
-            catch (System.Net.Http.HttpRequestException e) // No internet
+            catch (Refit.ApiRequestException e) // No internet
             {
                 Crashes.TrackError(e);
                 await parent.DisplayAlert("Transaction Failed", "Can't Connect to the Server", "Ok");

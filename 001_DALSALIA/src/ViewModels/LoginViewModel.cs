@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
-using DALSALIA.Api;
 using DALSALIA.Contracts;
 using DALSALIA.Models;
 using DALSALIA.Utils;
@@ -120,7 +119,7 @@ namespace DALSALIA.ViewModels
                 AreCredentialsInvalid = !isAuthenticated;
                 await FinalValidation("Invalid Credentials!");
             }
-            catch (HttpRequestException ex)
+            catch (ApiRequestException ex)
             {
                 IsBusy = false;
                 await PageDialog.AlertAsync("Please check your internet connection", 

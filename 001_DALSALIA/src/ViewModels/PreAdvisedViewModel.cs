@@ -544,7 +544,7 @@ namespace DALSALIA.ViewModels
                                 NoticeText = "No pre-advised courses";
                             }
                         }
-                        catch (HttpRequestException exception)
+                        catch (ApiRequestException exception)
                         {
                             holder = exception;
                             errortype = 1;
@@ -563,7 +563,7 @@ namespace DALSALIA.ViewModels
                         switch (errortype)
                         {
                             case 1:
-                                Crashes.TrackError((HttpRequestException)holder);
+                                Crashes.TrackError((ApiRequestException)holder);
                                 await PageDialog.AlertAsync("Please check your internet connection", "Can't connect to the server", "Ok");
                                 NoticeText = "Can't connect to the server";
                                 break;

@@ -809,7 +809,7 @@ namespace DALSALIA.ViewModels
                             NoticeText = "You have no pre-registered course yet.";
                         }
                     }
-                    catch (HttpRequestException httpException)
+                    catch (ApiRequestException httpException)
                     {
                         Crashes.TrackError(httpException);
                         await PageDialog.AlertAsync("Please check your internet connection", "Can't connect to the server", "Ok");

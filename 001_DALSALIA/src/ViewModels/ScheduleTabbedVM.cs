@@ -9,7 +9,6 @@ using Xamarin.Forms;
 using DALSALIA.Models;
 using DALSALIA.Utils;
 using DALSALIA.Services;
-using DALSALIA.Views.Modals;
 
 namespace DALSALIA.ViewModels
 {

@@ -11,7 +11,6 @@ using Microsoft.AppCenter.Crashes;
 using DALSALIA.Models;
 using DALSALIA.Services;
 using DALSALIA.Utils;
-using DALSALIA.Views.Normal;
 using Newtonsoft.Json;
 using Refit;
 using System.Net.Http;
@@ -461,7 +460,7 @@ namespace DALSALIA.ViewModels
                         // The section is stored locally before the course is updated, so later
                         // conflict checks include it.
                         await realm.Add(TextUtils.MarkedSection(section));
-                        realm.Update(currentCourse, updateType: updateType, param: param);
+                        realm.Update(currentCourse, updateType: updateType, secondParam: param);
 
                         await parent.Navigation.PopAsync();
                     }
@@ -476,7 +475,7 @@ namespace DALSALIA.ViewModels
             } else
             {
                 await realm.Add(TextUtils.MarkedSection(section));
-                realm.Update(currentCourse, updateType: updateType, param: param);
+                realm.Update(currentCourse, updateType: updateType, secondParam: param);
             }
         } 
 
@@ -639,7 +638,7 @@ namespace DALSALIA.ViewModels
                         break;
                 }
             } 
-            catch (HttpRequestException ex)
+            catch (ApiRequestException ex)
             {
                 Crashes.TrackError(ex);
 

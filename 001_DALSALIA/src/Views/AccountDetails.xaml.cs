@@ -5,7 +5,6 @@ using DALSALIA.Utils;
 using DALSALIA.Services;
 using Xamarin.Forms;
 using DALSALIA.Models;
-using DALSALIA.Transaction;
 using Microsoft.AppCenter.Analytics;
 using System.Threading.Tasks;
 using DALSALIA.ViewModels;
@@ -25,10 +24,10 @@ namespace DALSALIA.Views
             InitializeComponent();
             BindingContext = viewmodel = new AccountDetailsViewModel();
 
-            HeaderImg.Source = ImageSource.FromResource("DALSALIA.Utils.img.nav_bg3.png", null);
-            ProgramIcon.Source = ImageSource.FromResource(("DALSALIA.Utils.img.ProgramIcon.png"), null);
-            YearLevelIcon.Source = ImageSource.FromResource(("DALSALIA.Utils.img.YearLevelIcon.png"), null);
-            SemIcon.Source = ImageSource.FromResource(("DALSALIA.Utils.img.SemIcon.png"), null);
+            HeaderImg.Source = ImageSource.FromResource("DALSALIA.Utils.img.nav_bg3.png");
+            ProgramIcon.Source = ImageSource.FromResource(("DALSALIA.Utils.img.ProgramIcon.png"));
+            YearLevelIcon.Source = ImageSource.FromResource(("DALSALIA.Utils.img.YearLevelIcon.png"));
+            SemIcon.Source = ImageSource.FromResource(("DALSALIA.Utils.img.SemIcon.png"));
 
             var normSize = StudentNo.FontSize;
             Status.FontSize = normSize - 2;
@@ -54,7 +53,7 @@ namespace DALSALIA.Views
 
         public async void Logout(object sender, EventArgs e)
         {
-            await RootPage.NavigateFromMenu((int)MenuItemType.LoginPage);
+            await RootPage.NavigateFromMenu((int)MenuItemType.Logout);
         }
 
         void SetProfileImage()

@@ -1,9 +1,7 @@
 using System;
 using System.Windows;
-using DALSALIA.Helpers;
 using DALSALIA.Models;
 using Xamarin.Forms;
-using static DALSALIA.Models.Calendar;
 using DALSALIA.ViewModels;
 using Realms;
 using Xamarin.Forms.Xaml;

@@ -1,9 +1,6 @@
 using Acr.UserDialogs;
-using DALSALIA.Data;
 using DALSALIA.Services;
-using DALSALIA.Services.Data;
 using DALSALIA.Utils;
-using DALSALIA.ViewModels.Base;
 using DALSALIA.Views.CustomViews;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;

@@ -77,8 +77,8 @@ namespace DALSALIA.Views
                 IsPullToRefreshEnabled = true,
                 RefreshControlColor = Color.FromHex("#FECB2F"),
                 SeparatorVisibility = SeparatorVisibility.None,
-                ItemTemplate = new DataTemplate(LoadItemTemplate),
-                FooterTemplate = new DataTemplate(LoadFooterTemplate)
+                ItemTemplate = CreateGradeItemTemplate(),
+                FooterTemplate = new DataTemplate(new SummaryTemplate().LoadDataTemplate)
             };
             MainListView.SetBinding(ListView.FooterProperty, ".");
             grid.Children.Add(MainListView);

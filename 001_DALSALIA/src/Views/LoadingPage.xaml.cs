@@ -2,9 +2,7 @@ using System;
 
 using Xamarin.Forms;
 
-using DALSALIA.Helpers;
 using DALSALIA.ViewModels;
-using DALSALIA.Content;
 
 namespace DALSALIA.Views
 {

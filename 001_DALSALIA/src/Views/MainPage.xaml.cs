@@ -7,7 +7,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using DALSALIA.ViewModels;
 using DALSALIA.Models;
-using DALSALIA.ViewModels.Enrollment;
 using Acr.UserDialogs;
 using Xamarin.Essentials;
 
@@ -82,7 +81,7 @@ namespace DALSALIA.Views
             {
                 await Logout();
             }
-            else if (id == (int)MenuItemType.Feedback)
+            else if (id == (int)MenuItemType.AccountDetails)
             {
                 var page = new AccountDetails();
                 if (Detail != page)
@@ -104,7 +103,7 @@ namespace DALSALIA.Views
                 {
                     switch (id)
                     {
-                        case (int)MenuItemType.TestSchedule:
+                        case (int)MenuItemType.ScheduleTabbed:
                             {
                                 MenuPages.Add(id, new ScheduleTabbedPage(true, false));
                                 break;
@@ -114,27 +113,27 @@ namespace DALSALIA.Views
                                 MenuPages.Add(id, new CalendarPage());
                                 break;
                             }
-                        case (int)MenuItemType.AccountBalance:
+                        case (int)MenuItemType.Balance:
                             {
                                 MenuPages.Add(id, new StudentBalance());
                                 break;
                             }
-                        case (int)MenuItemType.OpenSections:
+                        case (int)MenuItemType.OpenSection:
                             {
                                 MenuPages.Add(id, new OpenSections());
                                 break;
                             }
-                        case (int)MenuItemType.Feedback:
+                        case (int)MenuItemType.AccountDetails:
                             {
                                 MenuPages.Add(id, new AccountDetails());
                                 break;
                             }
-                        case (int)MenuItemType.HelpSupport:
+                        case (int)MenuItemType.HelpAndSupport:
                             {
                                 MenuPages.Add(id, new HelpSupport());
                                 break;
                             }
-                        case (int)MenuItemType.ARISGuide:
+                        case (int)MenuItemType.AVP:
                             {
                                 MenuPages.Add(id, new AudioVisualPresentation());
                                 break;
@@ -143,7 +142,7 @@ namespace DALSALIA.Views
                 }
 
                 // Home pushes nothing; it only closes the menu.
-                if (id != (int)MenuItemType.Home)
+                if (id != (int)MenuItemType.Dashboard)
                 {
                     switch (id)
                     {
@@ -164,14 +163,14 @@ namespace DALSALIA.Views
                                 }
                                 break;
                             }
-                        case (int)MenuItemType.AdviseCourse:
+                        case (int)MenuItemType.PreAdvised:
                             {
                                 // The advised and pre-registered course pages are created new on
                                 // every visit.
                                 await Detail.Navigation.PushAsync(new PreAdvisedCourses());
                                 break;
                             }
-                        case (int)MenuItemType.PreRegisteredCourses:
+                        case (int)MenuItemType.PreRegistered:
                             {
                                 await Detail.Navigation.PushAsync(new PreRegisteredCourses());
                                 break;

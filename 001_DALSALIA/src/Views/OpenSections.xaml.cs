@@ -1,9 +1,9 @@
 using System;
 using System.Linq;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 using DALSALIA.Models;
 using DALSALIA.ViewModels;
-using DALSALIA.Helpers;
 using System.Collections.ObjectModel;
 using Microsoft.AppCenter.Analytics;
 

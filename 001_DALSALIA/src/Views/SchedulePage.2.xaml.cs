@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 
-using DALSALIA.ViewModels.Schedule;
 using DALSALIA.Views.CustomViews;
 using Xamarin.Forms.Xaml;
 
@@ -34,11 +33,6 @@ namespace DALSALIA.Views
         private LabelWithScaler l14;
         private LabelWithScaler l15;
         private LabelWithScaler l16;
-
-        public SchedulePage()
-        {
-            InitializeComponent();
-        }
 
         /// <summary>
         /// Header and hour grid both use eight star columns so the day labels in columns 1 to 7

@@ -9,7 +9,6 @@ using DALSALIA.Views;
 using DALSALIA.ViewModels;
 using DALSALIA.Services;
 using Rg.Plugins.Popup.Services;
-using DALSALIA.Views.HomePopups;
 using System.Threading.Tasks;
 
 namespace DALSALIA.Views {

@@ -1,5 +1,4 @@
 using DALSALIA.Models;
-using DALSALIA.Resx;
 using DALSALIA.Utils;
 using DALSALIA.ViewModels;
 using DALSALIA.Views.CustomViews;

@@ -1,16 +1,17 @@
 using System.Linq;
 using Xamarin.Forms;
 
-namespace DALSALIA.Custom
+namespace DALSALIA.Views
 {
-    public class CustomViewCellz : ViewCell
+    public class CustomViewCell : ViewCell
     {
         /// <summary>
         /// Leaves the view with exactly one TapGestureRecognizer, which has no command or handler
-        /// attached.
+        /// attached. View is set after construction, so this runs when the cell appears.
         /// </summary>
-        public CustomViewCellz()
+        protected override void OnAppearing()
         {
+            base.OnAppearing();
             if (View.GestureRecognizers.Any())
             {
                 View.GestureRecognizers.Clear();

@@ -1,0 +1,10 @@
+namespace DALSALIA.ViewModels
+{
+    public class AboutViewModel : BaseViewModel
+    {
+        public AboutViewModel()
+        {
+            Title = "About";
+        }
+    }
+}

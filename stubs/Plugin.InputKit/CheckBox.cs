@@ -1,0 +1,39 @@
+// Stand-in for Plugin.InputKit: a check box that toggles when tapped and reports the change.
+using System;
+using Xamarin.Forms;
+
+namespace Plugin.InputKit.Shared.Controls
+{
+    public class CheckBox : StackLayout
+    {
+        public enum CheckType { Box, Check, Cross, Star, Material }
+
+        public static readonly BindableProperty IsCheckedProperty = BindableProperty.Create(nameof(IsChecked), typeof(bool), typeof(CheckBox), false, BindingMode.TwoWay,
+            propertyChanged: (bindable, oldValue, newValue) => ((CheckBox)bindable).CheckChanged?.Invoke(bindable, EventArgs.Empty));
+        public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(CheckBox));
+
+        public bool IsChecked
+        {
+            get => (bool)GetValue(IsCheckedProperty);
+            set => SetValue(IsCheckedProperty, value);
+        }
+
+        public object CommandParameter
+        {
+            get => GetValue(CommandParameterProperty);
+            set => SetValue(CommandParameterProperty, value);
+        }
+
+        public CheckType Type { get; set; }
+        public Color Color { get; set; }
+
+        public event EventHandler CheckChanged;
+
+        public CheckBox()
+        {
+            var tap = new TapGestureRecognizer();
+            tap.Tapped += (sender, e) => IsChecked = !IsChecked;
+            GestureRecognizers.Add(tap);
+        }
+    }
+}

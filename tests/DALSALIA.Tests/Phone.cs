@@ -1,0 +1,43 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Runtime.CompilerServices;
+using DALSALIA.Models;
+using Xamarin.Essentials;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace DALSALIA.Tests
+{
+    /// <summary>
+    /// The phone's data folder for the tests: a fresh one each time, with one student signed in.
+    /// </summary>
+    static class Phone
+    {
+        static readonly string home = Path.Combine(Path.GetTempPath(), "dalsalia-tests-" + Environment.ProcessId);
+
+        [ModuleInitializer]
+        internal static void Init()
+        {
+            Environment.SetEnvironmentVariable("HOME", home);
+            CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("en-US");
+        }
+
+        public static void Clear()
+        {
+            if (Directory.Exists(home))
+                Directory.Delete(home, true);
+            Directory.CreateDirectory(home);
+        }
+
+        /// <summary>Stores a student and signs them in as login does ("username;id").</summary>
+        public static StudentModel SignIn(RealmsManager realm, string id = "2019-0001", string username = "ana")
+        {
+            var student = new StudentModel { Key = username + id, id = id, username = username };
+            realm.Add(student).Wait();
+            Preferences.Set("student_number", username + ";" + id);
+            Preferences.Set("user_id", username);
+            return student;
+        }
+    }
+}
