@@ -5,6 +5,8 @@ using Android.Views;
 using Xamarin.Forms.Platform.Android.AppCompat;
 using static Android.Support.Design.Widget.TabLayout;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(DALSALIA.Views.ScheduleTabbedPage), typeof(DALSALIA.Droid.ScrollableTabbedPageRenderer))]
+
 namespace DALSALIA.Droid
 {
     public class ScrollableTabbedPageRenderer : TabbedPageRenderer

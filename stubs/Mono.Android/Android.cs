@@ -212,6 +212,8 @@ namespace Android.Views
         public T FindViewById<T>(int id) where T : View => Id == id ? this as T : null;
 
         protected virtual void OnDraw(Graphics.Canvas canvas) { }
+
+        protected virtual void OnAttachedToWindow() { }
     }
 
     public class ViewGroup : View
@@ -318,4 +320,9 @@ namespace Android
             public const int Content = 16908290;
         }
     }
+}
+
+namespace Android.Views.Animations
+{
+    public class Animation { }
 }

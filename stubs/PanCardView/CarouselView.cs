@@ -1,6 +1,8 @@
-// Stand-in for PanCardView: a carousel that shows one item of its ItemsSource at a time,
-// built from its ItemTemplate, and moves to the next one every SlideShowDuration milliseconds.
+// Stand-in for PanCardView: a carousel of the cards its ItemTemplate builds for its ItemsSource.
+// The phone has no swipe, so every card is shown, one under another, and the cards follow the
+// changes of an observable source.
 using System.Collections;
+using System.Collections.Specialized;
 using Xamarin.Forms;
 
 namespace PanCardView
@@ -8,7 +10,7 @@ namespace PanCardView
     public class CarouselView : ContentView
     {
         public static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create(nameof(ItemsSource), typeof(IList), typeof(CarouselView),
-            propertyChanged: (bindable, oldValue, newValue) => ((CarouselView)bindable).Show(0));
+            propertyChanged: (bindable, oldValue, newValue) => ((CarouselView)bindable).Watch(oldValue, newValue));
 
         public IList ItemsSource
         {
@@ -19,19 +21,30 @@ namespace PanCardView
         public DataTemplate ItemTemplate { get; set; }
         public bool IsCyclical { get; set; }
         public int SlideShowDuration { get; set; }
-        public int SelectedIndex { get; private set; }
 
-        void Show(int index)
+        void Watch(object oldSource, object newSource)
         {
-            SelectedIndex = index;
-            if (ItemsSource == null || ItemsSource.Count == 0 || ItemTemplate == null)
+            if (oldSource is INotifyCollectionChanged old)
+                old.CollectionChanged -= Changed;
+            if (newSource is INotifyCollectionChanged source)
+                source.CollectionChanged += Changed;
+            Show();
+        }
+
+        void Changed(object sender, NotifyCollectionChangedEventArgs e) => Show();
+
+        void Show()
+        {
+            var cards = new StackLayout();
+            foreach (var item in ItemsSource ?? new object[0])
             {
-                Content = null;
-                return;
+                var card = (View)ItemTemplate?.CreateContent();
+                if (card == null)
+                    break;
+                card.BindingContext = item;
+                cards.Children.Add(card);
             }
-            var view = (View)ItemTemplate.CreateContent();
-            view.BindingContext = ItemsSource[index];
-            Content = view;
+            Content = cards;
         }
     }
 }

@@ -123,3 +123,14 @@ namespace Xamarin.Forms
         }
     }
 }
+
+namespace Xamarin.Forms.Platform.Android
+{
+    public class FormsAppCompatActivity : global::Android.App.Activity
+    {
+        /// <summary>The application the activity loaded, for the device to show.</summary>
+        public static event Action<Application> ApplicationLoaded;
+
+        protected void LoadApplication(Application application) => ApplicationLoaded?.Invoke(application);
+    }
+}

@@ -14,20 +14,20 @@ namespace DALSALIA.Tests
     /// </summary>
     static class Phone
     {
-        static readonly string home = Path.Combine(Path.GetTempPath(), "dalsalia-tests-" + Environment.ProcessId);
+        public static readonly string Home = Path.Combine(Path.GetTempPath(), "dalsalia-tests-" + Environment.ProcessId);
 
         [ModuleInitializer]
         internal static void Init()
         {
-            Environment.SetEnvironmentVariable("HOME", home);
+            Environment.SetEnvironmentVariable("HOME", Home);
             CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("en-US");
         }
 
         public static void Clear()
         {
-            if (Directory.Exists(home))
-                Directory.Delete(home, true);
-            Directory.CreateDirectory(home);
+            if (Directory.Exists(Home))
+                Directory.Delete(Home, true);
+            Directory.CreateDirectory(Home);
         }
 
         /// <summary>Stores a student and signs them in as login does ("username;id").</summary>

@@ -1,4 +1,6 @@
 using System.Linq;
+using System.Threading.Tasks;
+using DALSALIA.ViewModels;
 using System.Security.Cryptography.X509Certificates;
 using Microsoft.AspNetCore.Builder;
 using Xamarin.Forms;
@@ -26,6 +28,16 @@ namespace DALSALIA.Tests
                 store.Add(X509CertificateLoader.LoadCertificateFromFile(System.IO.Path.Combine(System.AppContext.BaseDirectory, "cert.pem")));
             }
             Forms.Init(null, null);
+        }
+
+        /// <summary>Starts the app and signs in through its login view model, as the login page does.</summary>
+        public static async Task<LoginViewModel> SignIn(string number, string username, string password)
+        {
+            new App();
+            var login = new LoginViewModel { StudentNumber = number, Username = username, Password = password };
+            await login.ConnectToServer();
+            await login.Authenticate(LoginType.Normal);
+            return login;
         }
     }
 }

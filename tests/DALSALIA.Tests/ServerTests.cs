@@ -29,15 +29,6 @@ namespace DALSALIA.Tests
             UserDialogs.Instance = dialogs;
         }
 
-        async Task<LoginViewModel> SignIn(string number, string username, string password)
-        {
-            new App();
-            var login = new LoginViewModel { StudentNumber = number, Username = username, Password = password };
-            await login.ConnectToServer();
-            await login.Authenticate(LoginType.Normal);
-            return login;
-        }
-
         /// <summary>The host lookup every session starts with.</summary>
         async Task Connect() => Preferences.Set("HOST", await api.GetHost(Ask("get_host", "user_id", "jdelacruz", "upt", "Y")));
 
@@ -52,7 +43,7 @@ namespace DALSALIA.Tests
         [Fact]
         public async Task SignInWithGoodCredentialsStoresTheStudentAndLoads()
         {
-            await SignIn("2022-10045", "jdelacruz", "pass1234");
+            await School.SignIn("2022-10045", "jdelacruz", "pass1234");
 
             Assert.Equal("Dela Cruz, Juan Santos", new RealmsManager().GetStudent().FullName);
             Assert.Equal("jdelacruz;2022-10045", Preferences.Get("student_number", ""));
@@ -63,7 +54,7 @@ namespace DALSALIA.Tests
         [Fact]
         public async Task AWrongPasswordOrABlankFieldIsRefused()
         {
-            var login = await SignIn("2022-10045", "jdelacruz", "wrong");
+            var login = await School.SignIn("2022-10045", "jdelacruz", "wrong");
             Assert.Null(new RealmsManager().GetStudent());
             Assert.Contains(shown, d => d.Message == "Invalid Credentials!" && d.Title == "Login Failed");
 
@@ -76,7 +67,7 @@ namespace DALSALIA.Tests
         [Fact]
         public async Task EachLoadStoresWhatTheServerHoldsForTheStudent()
         {
-            await SignIn("2022-10045", "jdelacruz", "pass1234");
+            await School.SignIn("2022-10045", "jdelacruz", "pass1234");
             var loader = new Loader();
             var realm = new RealmsManager();
 

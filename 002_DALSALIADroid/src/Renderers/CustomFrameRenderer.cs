@@ -1,7 +1,8 @@
-using DALSALIA.Renderers;
 using Android.Content;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
+
+[assembly: ExportRenderer(typeof(DALSALIA.Views.CustomFrame), typeof(DALSALIA.Droid.Renderers.CustomFrameRenderer))]
 
 namespace DALSALIA.Droid.Renderers
 {

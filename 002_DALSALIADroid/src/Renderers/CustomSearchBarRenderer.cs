@@ -1,9 +1,10 @@
-using DALSALIA.Renderers;
 using Android.Graphics;
 using Android.Views;
 using Android.Widget;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
+
+[assembly: ExportRenderer(typeof(SearchBar), typeof(DALSALIA.Droid.Renderers.CustomSearchBarRenderer))]
 
 namespace DALSALIA.Droid.Renderers
 {

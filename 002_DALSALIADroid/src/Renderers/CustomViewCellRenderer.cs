@@ -2,6 +2,8 @@ using DALSALIA.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(CustomViewCell), typeof(DALSALIA.Droid.Renderers.CustomViewCellRenderer))]
+
 namespace DALSALIA.Droid.Renderers
 {
     /// <summary>

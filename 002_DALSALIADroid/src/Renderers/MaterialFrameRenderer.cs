@@ -1,7 +1,8 @@
-using DALSALIA.Renderers;
 using Android.Content;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
+
+[assembly: ExportRenderer(typeof(DALSALIA.MaterialFrame), typeof(DALSALIA.Droid.Renderers.MaterialFrameRenderer))]
 
 namespace DALSALIA.Droid.Renderers
 {

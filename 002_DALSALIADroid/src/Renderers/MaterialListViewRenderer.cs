@@ -2,6 +2,8 @@ using Android.Content;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(ListView), typeof(DALSALIA.Droid.Renderers.MaterialListViewRenderer))]
+
 namespace DALSALIA.Droid.Renderers
 {
     public class MaterialListViewRenderer : ListViewRenderer

@@ -17,6 +17,8 @@ using Xamarin.Forms.Platform.Android.AppCompat;
 using XLabs.Forms.Controls;
 using XLabs.Forms.Services;
 
+[assembly: ExportRenderer(typeof(NavigationPage), typeof(DALSALIA.Droid.Renderers.NavPageRenderer))]
+
 namespace DALSALIA.Droid.Renderers
 {
     public class NavPageRenderer : NavigationPageRenderer

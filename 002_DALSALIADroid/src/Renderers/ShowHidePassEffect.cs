@@ -3,6 +3,9 @@ using Android.Widget;
 using Xamarin.Forms.Platform.Android;
 using Android.Views;
 
+[assembly: Xamarin.Forms.ResolutionGroupName("Xamarin")]
+[assembly: Xamarin.Forms.ExportEffect(typeof(DALSALIA.Droid.Renderers.ShowHidePassEffect), "ShowHidePassEffect")]
+
 namespace DALSALIA.Droid.Renderers
 {
     public class ShowHidePassEffect : PlatformEffect

@@ -1,0 +1,42 @@
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+
+namespace DALSALIA.Tests
+{
+    /// <summary>
+    /// The phone stand-in, started as a user starts it: against the school server the test started,
+    /// with the test's data folder, the server's certificate trusted by the phone's process alone,
+    /// and the user's commands typed in. Returns every screen it showed.
+    /// </summary>
+    static class Handset
+    {
+        public static string Run(params string[] commands)
+        {
+            var repository = Path.GetFullPath(Path.Combine(System.AppContext.BaseDirectory, "../../../../.."));
+            var build = new DirectoryInfo(System.AppContext.BaseDirectory).Parent.Name;
+            var start = new ProcessStartInfo("dotnet")
+            {
+                ArgumentList = { Path.Combine(repository, "stubs/Device/bin", build, "net10.0/Device.dll"),
+                    "--server=" + Constants.Endpoint.ROOT_URL, "--data=" + Phone.Home },
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                Environment = { ["SSL_CERT_FILE"] = Path.Combine(System.AppContext.BaseDirectory, "cert.pem") },
+            };
+            using (var phone = Process.Start(start))
+            {
+                foreach (var command in commands)
+                    phone.StandardInput.WriteLine(command);
+                phone.StandardInput.Close();
+                var screens = phone.StandardOutput.ReadToEnd();
+                phone.WaitForExit();
+                return screens;
+            }
+        }
+
+        /// <summary>The last screen of a run.</summary>
+        public static string Last(string screens) => screens.Split("\n> ").Last();
+
+        public static readonly string[] SignIn = { "type 1 2022-10045", "type 2 jdelacruz", "type 3 pass1234", "tap 4" };
+    }
+}
