@@ -254,7 +254,7 @@ namespace ArisServer
                 if (credited && S(grade, "finals") != "") weighted += point * units;
             }
             var average = seniorHigh ? (complete && points.Any() ? points.Average().ToString("0.00", CultureInfo.InvariantCulture) : "")
-                : enrolled == 0 ? "" : Math.Round(weighted / enrolled, 2).ToString("0.00", CultureInfo.InvariantCulture);
+                : enrolled == 0 || !points.Any() ? "" : Math.Round(weighted / enrolled, 2).ToString("0.00", CultureInfo.InvariantCulture);
             return new JsonObject
             {
                 ["sy1"] = sy1, ["sy2"] = (int.Parse(sy1) + 1).ToString(), ["sem"] = sem, ["units_enrolled"] = enrolled.ToString(),

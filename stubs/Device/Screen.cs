@@ -4,6 +4,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http;
+using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -38,6 +40,7 @@ namespace Phone
         readonly List<Open> dialogs = new List<Open>();
         readonly List<string> notices = new List<string>();
         readonly List<Action<string>> targets = new List<Action<string>>();
+        readonly ConditionalWeakTable<WebView, string> pages = new ConditionalWeakTable<WebView, string>();
         List<Page> shown = new List<Page>();
         StringBuilder text;
         ToastAction toastAction;
@@ -100,10 +103,10 @@ namespace Phone
             for (var round = 0; round < 5; round++)
             {
                 while (DateTime.Now < until && !WaitingForUser() &&
-                    (main.IdleFor < TimeSpan.FromMilliseconds(800) || ((UserDialogsImpl)UserDialogs.Instance).LoadingText != null))
+                    (main.IdleFor < TimeSpan.FromMilliseconds(1100) || ((UserDialogsImpl)UserDialogs.Instance).LoadingText != null))
                     Thread.Sleep(50);
                 var changed = false;
-                main.Send(_ => changed = UpdateShownPages(), null);
+                main.Send(_ => changed = UpdateShownPages() | LoadWebPages(), null);
                 if (!changed)
                     return;
             }
@@ -135,6 +138,48 @@ namespace Phone
             }
             return gone.Any() || come.Any();
         }
+
+        /// <summary>Loads what the shown web views point at, as the system's web view does; true when any load started.</summary>
+        bool LoadWebPages()
+        {
+            var started = false;
+            foreach (var web in shown.SelectMany(Descendants).OfType<WebView>())
+            {
+                var url = (web.Source as UrlWebViewSource)?.Url;
+                if (url == null || (pages.TryGetValue(web, out var last) && last == url))
+                    continue;
+                if (last == null)
+                    ((IWebViewController)web).ReloadRequested += (sender, e) => Navigate(web, (web.Source as UrlWebViewSource)?.Url);
+                pages.AddOrUpdate(web, url);
+                Navigate(web, url);
+                started = true;
+            }
+            return started;
+        }
+
+        /// <summary>Asks the app whether to go to the address, then fetches it; this machine has no internet, so only local pages load.</summary>
+        static async void Navigate(WebView web, string url)
+        {
+            var controller = (IWebViewController)web;
+            var navigating = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, web.Source, url);
+            controller.SendNavigating(navigating);
+            if (navigating.Cancel)
+                return;
+            var result = WebNavigationResult.Success;
+            try
+            {
+                using (var client = new HttpClient { Timeout = TimeSpan.FromSeconds(5) })
+                    (await client.GetAsync(url)).EnsureSuccessStatusCode();
+            }
+            catch (Exception)
+            {
+                result = WebNavigationResult.Failure;
+            }
+            controller.SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, web.Source, url, result));
+        }
+
+        static IEnumerable<Element> Descendants(Element element) =>
+            new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(Descendants));
 
         static void Visible(Page page, List<Page> pages)
         {
@@ -240,7 +285,7 @@ namespace Phone
             return "[" + targets.Count + "]";
         }
 
-        void Line(string line, int depth = 0) => text.Append(' ', depth * 2).AppendLine(line);
+        void Line(string line, int depth = 0) => text.Append(' ', depth * 2).AppendLine(line.Replace("\r", "").Replace("\n", " "));
 
         static bool Tappable(View view) => view.GestureRecognizers.OfType<TapGestureRecognizer>().Any();
 
@@ -322,7 +367,7 @@ namespace Phone
                         Line("(working...)", depth);
                     return;
                 case WebView web:
-                    Line("[web page: " + (web.Source as UrlWebViewSource)?.Url + "]", depth);
+                    Line(Target(typed => { if (typed != null) Navigate(web, typed); }) + " [web page: " + (web.Source as UrlWebViewSource)?.Url + "] (type an address to follow a link)", depth);
                     return;
                 case ListView list:
                     ShowList(list, depth);
@@ -386,6 +431,8 @@ namespace Phone
             {
                 case ViewCell viewCell when viewCell.View != null && viewCell.View.IsVisible:
                     var row = string.Join(" | ", Texts(viewCell.View));
+                    if (row == "" && !HasControls(viewCell.View))
+                        break;
                     Line((tap != null ? Target(_ => tap()) + " > " : "# ") + row, depth);
                     foreach (var child in ((IElementController)viewCell.View).LogicalChildren.OfType<View>())
                         ShowControls(child, depth + 1);
@@ -445,7 +492,9 @@ namespace Phone
                         Pull(shown.LastOrDefault() as ContentPage);
                         break;
                     case "menu":
-                        if (shown.OfType<MasterDetailPage>().FirstOrDefault() is MasterDetailPage menu)
+                        // The menu button shows on the first page of the detail; pushed pages have a back arrow.
+                        if (shown.OfType<MasterDetailPage>().FirstOrDefault() is MasterDetailPage menu
+                            && (menu.IsPresented || !(menu.Detail is NavigationPage detail) || detail.Navigation.NavigationStack.Count <= 1))
                             menu.IsPresented = !menu.IsPresented;
                         break;
                     case "back":

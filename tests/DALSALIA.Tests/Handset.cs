@@ -38,5 +38,29 @@ namespace DALSALIA.Tests
         public static string Last(string screens) => screens.Split("\n> ").Last();
 
         public static readonly string[] SignIn = { "type 1 2022-10045", "type 2 jdelacruz", "type 3 pass1234", "tap 4" };
+
+        static readonly string signedIn = Phone.Home + "-signed-in";
+
+        /// <summary>Gives the phone the data folder of a first sign-in, made on the phone once per run.</summary>
+        public static void SignedIn()
+        {
+            if (!Directory.Exists(signedIn))
+            {
+                Run(SignIn);
+                Copy(Phone.Home, signedIn);
+            }
+            Phone.Clear();
+            Copy(signedIn, Phone.Home);
+        }
+
+        static void Copy(string from, string to)
+        {
+            foreach (var file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+            {
+                var target = Path.Combine(to, Path.GetRelativePath(from, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target, true);
+            }
+        }
     }
 }

@@ -15,12 +15,15 @@ namespace DALSALIA.Tests
     static class School
     {
         static WebApplication server;
+        static int port;
 
+        /// <summary>Every restart keeps the first one's port, so a phone's stored host stays valid.</summary>
         public static void Start()
         {
             server?.StopAsync().Wait();
-            server = ArisServer.Server.Build(new[] { "--port=0" });
+            server = ArisServer.Server.Build(new[] { "--port=" + port });
             server.StartAsync().Wait();
+            port = new System.Uri(server.Urls.First()).Port;
             Constants.Endpoint.ROOT_URL = server.Urls.First() + "/aris/";
             using (var store = new X509Store(StoreName.Root, StoreLocation.CurrentUser))
             {

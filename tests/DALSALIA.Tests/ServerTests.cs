@@ -81,9 +81,9 @@ namespace DALSALIA.Tests
             await loader.LoadPreAdvisedCourses();
             await loader.LoadPreRegisteredCourses();
 
-            Assert.Equal(10, realm.GetCourseGrades().Count);
-            Assert.Equal(8, realm.GetGradeDetails().Count);
-            Assert.Equal(new[] { "1.36", "2.19" }, realm.GetGradeSummary().OrderBy(s => s.Sy1).Select(s => s.Average));
+            Assert.Equal(12, realm.GetCourseGrades().Count);
+            Assert.Equal(10, realm.GetGradeDetails().Count);
+            Assert.Equal(new[] { "1.36", "2.19", "" }, realm.GetGradeSummary().OrderBy(s => s.Sy1 + s.Sem).Select(s => s.Average));
             Assert.Equal(new[] { "Mo", "Th", "Tu", "We" }, realm.GetCourseSchedules().Select(s => s.dayCode).Distinct().OrderBy(d => d));
             Assert.Contains(realm.GetOpenSections(), s => s.subjectCode == "GE106-R2");
             Assert.Equal(8, realm.GetCalendarActivities().Count);

@@ -43,8 +43,8 @@ namespace DALSALIA.Tests
 
             Assert.Equal("2022-10045", realm.GetStudent().id);
             Assert.Equal(4, realm.GetCourseSchedules().Count);
-            Assert.Equal(10, realm.GetCourseGrades().Count);
-            Assert.Equal(2, realm.GetGradeSummary().Count);
+            Assert.Equal(12, realm.GetCourseGrades().Count);
+            Assert.Equal(3, realm.GetGradeSummary().Count);
             Assert.Equal(8, realm.GetCalendarActivities().Count);
             Assert.NotEmpty(realm.GetStudentBalance());
             Assert.NotEmpty(realm.GetOpenSections());

@@ -146,9 +146,11 @@ namespace DALSALIA.ViewModels
             var sorted = from item in MenuItems
                          group item by item.Heading into itemsGrouped
                          select new Groupings<string, HomeMenuItem>(itemsGrouped.Key, itemsGrouped);
-            // A new collection is assigned without a change notification, so a later UpdateMenu
-            // call is not shown by bindings that already read it.
-            HomeMenuItemsGrouped = new ObservableCollection<Groupings<string, HomeMenuItem>>(sorted);
+            // The collection the menu list was given is refilled, so a later UpdateMenu shows.
+            HomeMenuItemsGrouped = HomeMenuItemsGrouped ?? new ObservableCollection<Groupings<string, HomeMenuItem>>();
+            HomeMenuItemsGrouped.Clear();
+            foreach (var group in sorted)
+                HomeMenuItemsGrouped.Add(group);
         }
     }
 

@@ -56,7 +56,9 @@ namespace DALSALIA.Views {
 
         private void OnGroupHeaderCellBindingContextChanged(object sender, EventArgs e) {
             var cell = (ViewCell)sender;
-            var group = (Groupings<string, HomeMenuItem>)cell.BindingContext;
+            // A header cell the refilled menu lets go of gets no group.
+            if (!(cell.BindingContext is Groupings<string, HomeMenuItem> group))
+                return;
             cell.Height = group.Height;
             cell.ForceUpdateSize();
         }
