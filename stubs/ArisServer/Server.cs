@@ -29,7 +29,8 @@ namespace ArisServer
 
         /// <summary>
         /// Settings, on the command line (--port=8443) or in the environment: port (0 takes a free
-        /// one), data (the data file) and pass (the secret shared with the app).
+        /// one), data (the data file), pass (the secret shared with the app) and delay (milliseconds
+        /// each answer waits, as over a slow network).
         /// </summary>
         public static WebApplication Build(string[] args)
         {
@@ -40,7 +41,7 @@ namespace ArisServer
             var port = builder.Configuration.GetValue("port", 8443);
             builder.WebHost.ConfigureKestrel(k => k.Listen(IPAddress.Loopback, port, l => l.UseHttps(cert)));
             var school = new School(builder.Configuration.GetValue("data", Path.Combine(folder, "data.json")),
-                builder.Configuration.GetValue("pass", "pass"));
+                builder.Configuration.GetValue("pass", "pass"), builder.Configuration.GetValue("delay", 0));
             var app = builder.Build();
             app.MapPost("/{**path}", school.Answer);
             return app;
@@ -54,9 +55,11 @@ namespace ArisServer
 
         readonly JsonObject data;
         readonly byte[] key;
+        readonly int delay;
 
-        public School(string dataFile, string pass)
+        public School(string dataFile, string pass, int delay)
         {
+            this.delay = delay;
             data = JsonNode.Parse(File.ReadAllText(dataFile)).AsObject();
             key = SHA256.HashData(Encoding.UTF8.GetBytes(pass));
         }
@@ -67,6 +70,7 @@ namespace ArisServer
             if (context.Request.HasFormContentType)
                 foreach (var field in await context.Request.ReadFormAsync())
                     form[field.Key] = Unprotect(field.Value);
+            await Task.Delay(delay);
             JsonNode reply;
             lock (data)
                 reply = context.Request.Path.Value.EndsWith("urlHost.php")

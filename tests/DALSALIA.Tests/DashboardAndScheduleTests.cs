@@ -14,7 +14,6 @@ namespace DALSALIA.Tests
     {
         public DashboardAndScheduleTests()
         {
-            School.Start();
             Handset.SignedIn();
         }
 

@@ -41,16 +41,21 @@ namespace DALSALIA.Tests
 
         static readonly string signedIn = Phone.Home + "-signed-in";
 
-        /// <summary>Gives the phone the data folder of a first sign-in, made on the phone once per run.</summary>
+        /// <summary>
+        /// Starts the school server and gives the phone the data folder of a first sign-in, made on
+        /// the phone once per run.
+        /// </summary>
         public static void SignedIn()
         {
+            Phone.Clear();
+            School.Start();
             if (!Directory.Exists(signedIn))
             {
                 Run(SignIn);
                 Copy(Phone.Home, signedIn);
             }
-            Phone.Clear();
-            Copy(signedIn, Phone.Home);
+            else
+                Copy(signedIn, Phone.Home);
         }
 
         static void Copy(string from, string to)

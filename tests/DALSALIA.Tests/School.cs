@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using DALSALIA.ViewModels;
@@ -18,10 +19,10 @@ namespace DALSALIA.Tests
         static int port;
 
         /// <summary>Every restart keeps the first one's port, so a phone's stored host stays valid.</summary>
-        public static void Start()
+        public static void Start(params string[] settings)
         {
             server?.StopAsync().Wait();
-            server = ArisServer.Server.Build(new[] { "--port=" + port });
+            server = ArisServer.Server.Build(settings.Append("--port=" + port).ToArray());
             server.StartAsync().Wait();
             port = new System.Uri(server.Urls.First()).Port;
             Constants.Endpoint.ROOT_URL = server.Urls.First() + "/aris/";
@@ -31,6 +32,14 @@ namespace DALSALIA.Tests
                 store.Add(X509CertificateLoader.LoadCertificateFromFile(System.IO.Path.Combine(System.AppContext.BaseDirectory, "cert.pem")));
             }
             Forms.Init(null, null);
+        }
+
+        /// <summary>Starts the server on a copy of its data that the test changes first.</summary>
+        public static void StartWith(System.Func<string, string> change)
+        {
+            var file = Path.Combine(Phone.Home, "school.json");
+            File.WriteAllText(file, change(File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "data.json"))));
+            Start("--data=" + file);
         }
 
         /// <summary>Starts the app and signs in through its login view model, as the login page does.</summary>

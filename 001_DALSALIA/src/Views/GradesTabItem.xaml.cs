@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Collections.ObjectModel;
 using System.Threading;
 using System.Threading.Tasks;
@@ -107,9 +108,11 @@ namespace DALSALIA.Views
             // would not count as a change, and the list would not redraw.
             MainListView.ItemsSource = null;
             viewModel.GetGrades();
-            // This shows whatever courseGrades holds after GetGrades; it is the list instance
-            // given to the constructor.
-            MainListView.ItemsSource = courseGrades;
+            // The refreshed group of this term replaces the courses and summary it was opened with.
+            groupModel = viewModel.groupedGradesList.First(g => g.title == groupModel.title && g.schoolYear == groupModel.schoolYear);
+            groupModel.IsFooterVisible = true;
+            BindingContext = groupModel;
+            MainListView.ItemsSource = courseGrades = groupModel.courseGrades;
             MainListView.IsRefreshing = false;
 
         }
