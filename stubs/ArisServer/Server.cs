@@ -200,16 +200,16 @@ namespace ArisServer
                     return Result(true, "report submitted");
                 case "update_fb_id":
                     if (student == null || Get("fb_id") == "")
-                        return Facebook(false, "no student or Facebook account was given");
+                        return Facebook(false, "No student or Facebook account was given");
                     if (Rows("students").Any(s => s != student && S(s, "fb_id") == Get("fb_id")))
-                        return Facebook(false, "this Facebook account is linked to another student");
+                        return Facebook(false, "This Facebook account is linked to another student");
                     student["fb_id"] = Get("fb_id");
-                    return Facebook(true, "your Facebook account is now linked");
+                    return Facebook(true, "Your Facebook account is now linked");
                 case "delete_fb_id":
                     if (account == null || S(account, "password") != Get("password"))
-                        return Facebook(false, "the password is wrong");
+                        return Facebook(false, "The password is wrong");
                     student["fb_id"] = "";
-                    return Facebook(true, "your Facebook account is now unlinked");
+                    return Facebook(true, "Your Facebook account is now unlinked");
                 default:
                     return new JsonArray();
             }

@@ -6,7 +6,8 @@
 // Settings, as --name=value: server (the school server's root address, given to
 // Constants.Endpoint.ROOT_URL), data (the phone's data folder: preferences, the object store,
 // calendars and Application.Properties; kept between starts), calendar (granted or denied, the
-// user's answer to the calendar permission).
+// user's answer to the calendar permission), facebook (the Facebook account the user signs in
+// with; without it a Facebook sign-in is cancelled).
 using System;
 using System.Globalization;
 using System.IO;
@@ -33,6 +34,8 @@ namespace Phone
                 DALSALIA.Constants.Endpoint.ROOT_URL = Setting("server", null);
             Plugin.Permissions.PermissionsImplementation.Answer = Setting("calendar", "granted") == "denied"
                 ? Plugin.Permissions.Abstractions.PermissionStatus.Denied : Plugin.Permissions.Abstractions.PermissionStatus.Granted;
+
+            Xamarin.Facebook.Login.LoginManager.Account = settings.TryGetValue("facebook", out var account) ? account : null;
 
             var screen = new Screen();
             var launcher = typeof(DALSALIA.Droid.MainActivity).Assembly.GetTypes()

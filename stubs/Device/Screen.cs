@@ -208,15 +208,17 @@ namespace Phone
             {
                 text = new StringBuilder();
                 targets.Clear();
+                var popup = PopupNavigation.Instance.PopupStack.LastOrDefault();
                 if (!Running)
                     text.AppendLine("(the app is closed)");
-                else if (Application.Current?.MainPage is Page root)
-                    ShowPage(root, null);
-                foreach (var popup in PopupNavigation.Instance.PopupStack)
+                else if (popup != null)
                 {
+                    // A popup takes every touch until it closes.
                     text.AppendLine("---- popup ----");
                     ShowPage(popup, null);
                 }
+                else if (Application.Current?.MainPage is Page root)
+                    ShowPage(root, null);
                 var loading = ((UserDialogsImpl)UserDialogs.Instance).LoadingText;
                 if (loading != null)
                     text.AppendLine("(loading: " + loading + ")");

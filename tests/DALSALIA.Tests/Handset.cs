@@ -11,7 +11,10 @@ namespace DALSALIA.Tests
     /// </summary>
     static class Handset
     {
-        public static string Run(params string[] commands)
+        public static string Run(params string[] commands) => RunWith(new string[0], commands);
+
+        /// <summary>Runs the phone with more of its settings, such as the Facebook account of its user.</summary>
+        public static string RunWith(string[] settings, params string[] commands)
         {
             var repository = Path.GetFullPath(Path.Combine(System.AppContext.BaseDirectory, "../../../../.."));
             var build = new DirectoryInfo(System.AppContext.BaseDirectory).Parent.Name;
@@ -23,6 +26,8 @@ namespace DALSALIA.Tests
                 RedirectStandardOutput = true,
                 Environment = { ["SSL_CERT_FILE"] = Path.Combine(System.AppContext.BaseDirectory, "cert.pem") },
             };
+            foreach (var setting in settings)
+                start.ArgumentList.Add(setting);
             using (var phone = Process.Start(start))
             {
                 foreach (var command in commands)

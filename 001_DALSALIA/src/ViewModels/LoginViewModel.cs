@@ -55,12 +55,8 @@ namespace DALSALIA.ViewModels
                 case LoginType.Facebook:
                     Analytics.TrackEvent("Login with Facebooks");
                     // The Facebook path has no field check; it relies on FacebookUser having been
-                    // set by OnLoginCompleted.
-                    await RunSafe(UserAuthenticated(loginType), true, "Logging in...");
-                    // Runs after UserAuthenticated has already called FinalValidation, so a
-                    // successful login reaches App.LoadUserData twice and a failed one shows two
-                    // alerts, the second saying the account is not linked.
-                    await FinalValidation("Your Facebook account is not linked to any ARIS Account.\n\nTo link:\n\nLogin (with your ARIS credentials) \n\nMenu -> Account -> Link to Facebook", "Account Not Linked");
+                    // set by OnLoginCompleted. A failure says the account is not linked.
+                    await RunSafe(UserAuthenticated(loginType, "Your Facebook account is not linked to any ARIS Account.\n\nTo link:\n\nLogin (with your ARIS credentials) \n\nMenu -> Account -> Link to Facebook", "Account Not Linked"), true, "Logging in...");
                     break;
             }
         }
@@ -111,13 +107,13 @@ namespace DALSALIA.ViewModels
         /// Every handled failure clears IsBusy before alerting so the loading dialog is not left
         /// over the alert; other exception types propagate to RunSafe.
         /// </summary>
-        async Task UserAuthenticated(LoginType loginType)
+        async Task UserAuthenticated(LoginType loginType, string message = "Invalid Credentials!", string title = "Login Failed")
         {
             try
             {
                 var isAuthenticated = await ValidateCredentials(loginType);
                 AreCredentialsInvalid = !isAuthenticated;
-                await FinalValidation("Invalid Credentials!");
+                await FinalValidation(message, title);
             }
             catch (ApiRequestException ex)
             {
