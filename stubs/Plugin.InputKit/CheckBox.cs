@@ -1,4 +1,5 @@
-// Stand-in for Plugin.InputKit: a check box that toggles when tapped and reports the change.
+// Stand-in for Plugin.InputKit: a check box that toggles when tapped and reports the user's
+// change (a value set by code or a binding is not reported).
 using System;
 using Xamarin.Forms;
 
@@ -8,8 +9,7 @@ namespace Plugin.InputKit.Shared.Controls
     {
         public enum CheckType { Box, Check, Cross, Star, Material }
 
-        public static readonly BindableProperty IsCheckedProperty = BindableProperty.Create(nameof(IsChecked), typeof(bool), typeof(CheckBox), false, BindingMode.TwoWay,
-            propertyChanged: (bindable, oldValue, newValue) => ((CheckBox)bindable).CheckChanged?.Invoke(bindable, EventArgs.Empty));
+        public static readonly BindableProperty IsCheckedProperty = BindableProperty.Create(nameof(IsChecked), typeof(bool), typeof(CheckBox), false, BindingMode.TwoWay);
         public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(CheckBox));
 
         public bool IsChecked
@@ -32,7 +32,11 @@ namespace Plugin.InputKit.Shared.Controls
         public CheckBox()
         {
             var tap = new TapGestureRecognizer();
-            tap.Tapped += (sender, e) => IsChecked = !IsChecked;
+            tap.Tapped += (sender, e) =>
+            {
+                IsChecked = !IsChecked;
+                CheckChanged?.Invoke(this, EventArgs.Empty);
+            };
             GestureRecognizers.Add(tap);
         }
     }

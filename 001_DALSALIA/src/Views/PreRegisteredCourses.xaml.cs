@@ -177,7 +177,7 @@ namespace DALSALIA.Views
                 case "Available Block Sections":
                     try
                     {
-                        await Navigation.PushAsync(new BlockSectionTest());
+                        await Navigation.PushAsync(new PreRegistered.SelectBlockSection(double.Parse(viewModel.TotalRegUnits)));
                     }
                     catch (Exception)
                     {

@@ -16,6 +16,8 @@ namespace DALSALIA.Views.PreRegistered
         {
             InitializeComponent();
             BindingContext = viewModel = new SelectSectionViewModel(course);
+            // The notice ("Connecting to server...", or why there is none) shows while no section is listed.
+            viewModel.AvailableSections.CollectionChanged += (sender, e) => viewModel.Notice = viewModel.AvailableSections.Count == 0;
         }
 
         async void Handle_ItemTapped(object sender, ItemTappedEventArgs e)
