@@ -25,6 +25,7 @@ namespace Android.OS
         readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
         readonly Thread thread;
         long lastWork = Environment.TickCount64;
+        volatile bool working;
 
         public static Looper MainLooper => main.Value;
 
@@ -37,7 +38,7 @@ namespace Android.OS
         public bool IsCurrentThread => Thread.CurrentThread == thread;
 
         /// <summary>How long the main thread has had nothing to do.</summary>
-        public TimeSpan IdleFor => queue.Count > 0 ? TimeSpan.Zero : TimeSpan.FromMilliseconds(Environment.TickCount64 - Interlocked.Read(ref lastWork));
+        public TimeSpan IdleFor => working || queue.Count > 0 ? TimeSpan.Zero : TimeSpan.FromMilliseconds(Environment.TickCount64 - Interlocked.Read(ref lastWork));
 
         public override void Post(SendOrPostCallback callback, object state) => queue.Add(() => callback(state));
 
@@ -58,6 +59,7 @@ namespace Android.OS
             SetSynchronizationContext(this);
             foreach (var work in queue.GetConsumingEnumerable())
             {
+                working = true;
                 try
                 {
                     work();
@@ -67,6 +69,7 @@ namespace Android.OS
                     Console.Error.WriteLine("Unhandled on the main thread: " + e);
                 }
                 Interlocked.Exchange(ref lastWork, Environment.TickCount64);
+                working = false;
             }
         }
     }

@@ -24,6 +24,7 @@ namespace DALSALIA.Tests
                     "--server=" + Constants.Endpoint.ROOT_URL, "--data=" + Phone.Home },
                 RedirectStandardInput = true,
                 RedirectStandardOutput = true,
+                RedirectStandardError = true,
                 Environment = { ["SSL_CERT_FILE"] = Path.Combine(System.AppContext.BaseDirectory, "cert.pem") },
             };
             foreach (var setting in settings)
@@ -33,9 +34,11 @@ namespace DALSALIA.Tests
                 foreach (var command in commands)
                     phone.StandardInput.WriteLine(command);
                 phone.StandardInput.Close();
+                var errors = phone.StandardError.ReadToEndAsync();
                 var screens = phone.StandardOutput.ReadToEnd();
                 phone.WaitForExit();
-                return screens;
+                // What the phone reports of a failure is kept with the screens it showed.
+                return screens + errors.Result;
             }
         }
 
