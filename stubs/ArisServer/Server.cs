@@ -168,6 +168,7 @@ namespace ArisServer
                 case "get_pre_registered_courses":
                     if (!(bool)meta["enrollment_open"])
                         return new JsonObject { ["error"] = "enrollment is not on-going" };
+                    var owed = student == null ? "" : Balance(student).ToString("0.00", CultureInfo.InvariantCulture);
                     return List(student == null ? Enumerable.Empty<JsonObject>() : PreRegistered(number, sy1, sem).Select(course =>
                     {
                         var row = Copy(course, "student_number");
@@ -175,7 +176,7 @@ namespace ArisServer
                         row["schedule"] = S(section, "schedule");
                         row["block_section"] = S(section, "block_section");
                         row["status"] = section == null ? "PRE-REGISTERED" : "REGISTERED";
-                        row["balance"] = Balance(student).ToString("0.00", CultureInfo.InvariantCulture);
+                        row["balance"] = owed;
                         row["liabilities"] = S(account, "liabilities");
                         return row;
                     }));
