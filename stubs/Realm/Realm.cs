@@ -110,8 +110,8 @@ namespace Realms
                 this.path = path;
                 if (File.Exists(path))
                 {
-                    Objects = JsonConvert.DeserializeObject<List<RealmObject>>(File.ReadAllText(path), settings);
                     savedAt = File.GetLastWriteTimeUtc(path);
+                    Objects = JsonConvert.DeserializeObject<List<RealmObject>>(File.ReadAllText(path), settings);
                 }
             }
 
@@ -121,8 +121,11 @@ namespace Realms
             public void Save()
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(path));
-                File.WriteAllText(path, JsonConvert.SerializeObject(Objects, settings));
-                savedAt = File.GetLastWriteTimeUtc(path);
+                // Written beside the file and moved over it, so a reader sees a whole earlier or later state.
+                var written = $"{path}.{Guid.NewGuid():N}";
+                File.WriteAllText(written, JsonConvert.SerializeObject(Objects, settings));
+                savedAt = File.GetLastWriteTimeUtc(written);
+                File.Move(written, path, true);
             }
 
             public RealmObject Add(RealmObject obj, bool update)
