@@ -317,6 +317,8 @@ namespace Phone
                 return;
             if (view.Effects.Any() && Xamarin.Forms.Platform.Android.Platform.GetRenderer(view) == null)
                 Xamarin.Forms.Platform.Android.Platform.CreateRendererWithContext(view, activities.LastOrDefault());
+            if ((view as ListView)?.IsRefreshing == true || (view as PullToRefreshLayout)?.IsRefreshing == true)
+                Line("(refreshing)", depth);
             switch (view)
             {
                 case Plugin.InputKit.Shared.Controls.CheckBox check:

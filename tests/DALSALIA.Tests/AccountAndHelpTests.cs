@@ -67,6 +67,11 @@ namespace DALSALIA.Tests
 
             Assert.Contains("[2] > Report Id: 1002 | Date Submitted: 2026-12-10 20:41:07 | PENDING | Summary | Class schedule not showing", screens[2]);
             Assert.Contains("IN PROGRESS | Summary | Wrong grade in GE105", screens[3]);
+            Assert.DoesNotContain("(refreshing)", screens[3]);
+
+            School.StartWith(data => data.Replace("\"issues\": [", "\"issues\": [], \"old_issues\": ["));
+            var stored = Handset.Last(Handset.Run("menu", "tap 11", "pull"));
+            Assert.Equal(2, stored.Split("Report Id: 1002").Length);
         }
 
         [Fact]

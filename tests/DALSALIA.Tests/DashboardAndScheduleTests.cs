@@ -90,11 +90,12 @@ namespace DALSALIA.Tests
         [Fact]
         public void AnActivityIsAddedToTheDeviceCalendarOnce()
         {
-            var screens = Handset.Run("menu", "tap 3", "tap 4", "Add", "School", "Ok", "tap 4", "Add", "School", "Ok", "tap 1", "Add", "School").Split("\n> ");
+            var screens = Handset.Run("menu", "tap 3", "tap 4", "Add", "School", "Ok", "tap 4", "Add", "School", "Ok", "tap 1", "Add", "School", "Ok", "tap 1", "Add", "School").Split("\n> ");
 
             Assert.Contains("Activity saved to School calendar", screens[5]);
             Assert.Contains("This activity is already saved", screens[9]);
             Assert.Contains("Event saved to calendar", screens[13]);
+            Assert.Contains("Event Saved: Event saved to calendar", screens[17]);
             Assert.Equal(1 + 1 + 17, File.ReadAllText(Path.Combine(Phone.Home, "calendars.json")).Split("\"Name\"").Length - 1);
         }
 
@@ -121,6 +122,7 @@ namespace DALSALIA.Tests
 
             Assert.DoesNotContain("GE106", screens[3]);
             Assert.Contains("GE106 | Readings in Philippine History | R3 | R112", screens[4]);
+            Assert.DoesNotContain("(refreshing)", screens[4]);
         }
     }
 }

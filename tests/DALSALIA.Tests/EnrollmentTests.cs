@@ -74,11 +74,12 @@ namespace DALSALIA.Tests
         [Fact]
         public void AScheduleIsDeletedAfterAsking()
         {
-            var screens = Handset.Run("menu", "tap 9", "tap 11", "Delete").Split("\n> ");
+            var screens = Handset.Run("menu", "tap 9", "tap 11", "Delete", "OK").Split("\n> ");
 
             Assert.Contains("Delete Schedule?: MATH201-R1's schedule:", screens[3]);
-            Assert.Contains("> MATH201 | Probability and Statistics | Lec/Lab Units: 3.0/0.0  Schedule:  NO SCHEDULE YET", screens[4]);
-            Assert.Contains("(Save Transaction)", screens[4]);
+            Assert.Contains("Schedule Deleted: Schedule for MATH201 deleted.", screens[4]);
+            Assert.Contains("> MATH201 | Probability and Statistics | Lec/Lab Units: 3.0/0.0  Schedule:  NO SCHEDULE YET", screens[5]);
+            Assert.Contains("(Save Transaction)", screens[5]);
         }
 
         [Fact]
@@ -121,10 +122,10 @@ namespace DALSALIA.Tests
         [Fact]
         public void LeavingWithUnsavedChangesAsksFirst()
         {
-            var screens = Handset.Run("menu", "tap 9", "tap 11", "Delete", "back", "Discard").Split("\n> ");
+            var screens = Handset.Run("menu", "tap 9", "tap 11", "Delete", "OK", "back", "Discard").Split("\n> ");
 
-            Assert.Contains("Discard changes?: You have unsaved changes.", screens[5]);
-            Assert.Contains("== ARIS Mobile ==", screens[6]);
+            Assert.Contains("Discard changes?: You have unsaved changes.", screens[6]);
+            Assert.Contains("== ARIS Mobile ==", screens[7]);
         }
     }
 }

@@ -40,10 +40,12 @@ namespace DALSALIA.Tests
         public async Task AFailureIsRecordedNotThrown()
         {
             Exception reported = null;
+            vm.IsBusy = true;
             await vm.RunSafe(Task.FromException(new InvalidOperationException("no host")), false, null, 5, e => reported = e);
 
             Assert.False(vm.TaskSuccessful);
             Assert.IsType<InvalidOperationException>(reported);
+            Assert.False(vm.IsBusy);
         }
 
         [Fact]

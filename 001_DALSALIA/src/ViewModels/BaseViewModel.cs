@@ -70,8 +70,9 @@ namespace DALSALIA.ViewModels
 
         /// <summary>
         /// Awaits the task for at most timeoutInSec seconds, with the loader and IsBusy on when
-        /// showLoader is set. An error or a timeout leaves TaskSuccessful false, is reported to
-        /// App Center and handed to onError; the task itself is not stopped by a timeout.
+        /// showLoader is set; IsBusy is cleared at the end either way, which ends a pull. An error
+        /// or a timeout leaves TaskSuccessful false, is reported to App Center and handed to
+        /// onError; the task itself is not stopped by a timeout.
         /// </summary>
         public async Task RunSafe(Task task, bool showLoader = true, string loaderText = null, int timeoutInSec = 30, Action<Exception> onError = null)
         {
@@ -96,8 +97,7 @@ namespace DALSALIA.ViewModels
             }
             finally
             {
-                if (showLoader)
-                    IsBusy = false;
+                IsBusy = false;
             }
         }
     }

@@ -165,7 +165,7 @@ namespace DALSALIA.ViewModels
                         bool deleted = false;
                         try
                         {
-                            await CrossCalendars.Current.DeleteEventAsync(Event.calendar, eventExisting);
+                            deleted = await CrossCalendars.Current.DeleteEventAsync(Event.calendar, eventExisting);
                         }
                         catch (Exception ex)
                         {
@@ -173,8 +173,6 @@ namespace DALSALIA.ViewModels
                         }
                         finally
                         {
-                            // deleted is never set to true, so an event found during a recurring
-                            // check is still returned after the delete attempt.
                             if (deleted)
                             {
                                 eventExisting = null;

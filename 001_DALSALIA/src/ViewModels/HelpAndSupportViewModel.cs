@@ -165,7 +165,7 @@ namespace DALSALIA.ViewModels
 
         private void GetIssuesFromRealm()
         {
-            // Adds to Issues without clearing it first.
+            Issues.Clear();
             var issues = realm.GetAllIssues(student.id);
             if(issues != null && issues.Any())
             {

@@ -93,11 +93,11 @@ namespace DALSALIA.ViewModels
                 await RunSafe(loader.LoadCourseSchedule(), false, "nomsg", 5);
                 //Open Sections ------------------------------------------
                 await bar.ProgressTo(Increment(), 1500, Easing.Linear);
-                UpdateTextualInfoDislay(3);
+                UpdateTextualInfoDislay(4);
                 await RunSafe(loader.LoadOpenSections(), false, "nomsg", 5);
                 //School Calendar ----------------------------------------
                 await bar.ProgressTo(Increment(), 1500, Easing.Linear);
-                UpdateTextualInfoDislay(4);
+                UpdateTextualInfoDislay(3);
                 await RunSafe(loader.LoadSchoolCalendar(), false, "nomsg", 5);
                 //Fees ---------------------------------------------------
                 await bar.ProgressTo(Increment(), 1500, Easing.Linear);

@@ -489,8 +489,9 @@ namespace DALSALIA.ViewModels
         public async Task DeleteSchedule(PreRegisteredCourseModel course, Page parent = null)
         {
             var _param = string.Empty + "+" + string.Empty + "+" + SectionType.None.ToString();
+            bool regular = course.SectionType.Equals(SectionType.Regular);
             bool confirm = true;
-            if (course.SectionType.Equals(SectionType.Regular))
+            if (regular)
             {
                 confirm = await parent.DisplayAlert("Delete Schedule?", $"{course.Course_id}'s schedule:\n\n{course.Schedule}", "Delete", "Cancel");
             }
@@ -506,7 +507,7 @@ namespace DALSALIA.ViewModels
                 }
 
                 realm.Update(course, false, Mode.Normal, _param);
-                if (course.SectionType.Equals(SectionType.Regular))
+                if (regular)
                 {
                     UpdateList();
                     HasUnsavedChanges();
