@@ -42,13 +42,19 @@ namespace DALSALIA.Tests
             Start("--data=" + file);
         }
 
-        /// <summary>Starts the app and signs in through its login view model, as the login page does.</summary>
+        /// <summary>
+        /// Starts the app and signs in through its login view model, as the login page does. The
+        /// loading page that a sign-in opens is waited for until it hands over to the main page,
+        /// so that none of its loads runs on into a later test's data folder.
+        /// </summary>
         public static async Task<LoginViewModel> SignIn(string number, string username, string password)
         {
             new App();
             var login = new LoginViewModel { StudentNumber = number, Username = username, Password = password };
             await login.ConnectToServer();
             await login.Authenticate(LoginType.Normal);
+            for (var waited = 0; Application.Current.MainPage is Views.LoadingPage && waited < 60000; waited += 100)
+                await Task.Delay(100);
             return login;
         }
     }

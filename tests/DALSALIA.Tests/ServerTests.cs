@@ -48,7 +48,8 @@ namespace DALSALIA.Tests
             Assert.Equal("Dela Cruz, Juan Santos", new RealmsManager().GetStudent().FullName);
             Assert.Equal("jdelacruz;2022-10045", Preferences.Get("student_number", ""));
             Assert.StartsWith("127.0.0.1:", Preferences.Get("HOST", ""));
-            Assert.IsType<LoadingPage>(Application.Current.MainPage);
+            Assert.NotEmpty(new RealmsManager().GetCourseGrades());
+            Assert.IsType<MainPage>(Application.Current.MainPage);
         }
 
         [Fact]
