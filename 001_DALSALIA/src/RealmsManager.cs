@@ -62,8 +62,8 @@ namespace DALSALIA
             _realm = Realm.GetInstance(_realm.Config);
             if (forceDrop)
             {
-                // Drop filters on currentUserId and currentUserName as left by the last GetStudent
-                // call. Here it runs before this method's own GetStudent call.
+                // Drop filters on currentUserId and currentUserName, which GetStudent sets.
+                GetStudent();
                 await Drop(item);
             }
 
@@ -94,6 +94,7 @@ namespace DALSALIA
             _realm = Realm.GetInstance(_realm.Config);
             if (forceDrop)
             {
+                GetStudent();
                 await Drop(items.First());
             }
             if (GetStudent() == null || forceDrop)

@@ -344,7 +344,7 @@ namespace Phone
                         if (typed != null)
                             entry.Text = typed;
                         else if (eye)
-                            native.DispatchTouchEvent(new MotionEvent(MotionEventActions.Up, native.Right - 24));
+                            native.DispatchTouchEvent(new MotionEvent(MotionEventActions.Up, native.Width - 24));
                     }) + " [" + entry.Placeholder + ": " + (masked ? new string('*', entry.Text?.Length ?? 0) : entry.Text) + "]" + (eye ? " (eye: tap shows or hides)" : ""), depth);
                     return;
                 case Editor editor:

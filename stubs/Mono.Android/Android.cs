@@ -182,9 +182,11 @@ namespace Android.Views
 
     public class MotionEvent
     {
-        public MotionEvent(MotionEventActions action, float rawX) { Action = action; RawX = rawX; }
+        readonly float x;
+        /// <summary>x is within the view, from its left edge.</summary>
+        public MotionEvent(MotionEventActions action, float x) { Action = action; this.x = x; }
         public MotionEventActions Action { get; }
-        public float RawX { get; }
+        public float GetX() => x;
     }
 
     public class Window
@@ -198,7 +200,9 @@ namespace Android.Views
         public interface IOnTouchListener { bool OnTouch(View v, MotionEvent e); }
 
         public int Id { get; set; }
+        public int Left { get; set; }
         public int Right { get; set; }
+        public int Width => Right - Left;
         public float Elevation { get; set; }
         public bool NestedScrollingEnabled { get; set; } = true;
         public Drawable Background { get; set; }
@@ -293,6 +297,16 @@ namespace Android.Widget
     }
 
     public class EditText : TextView { }
+}
+
+namespace Android.Support.V7.Widget
+{
+    public class Toolbar : Android.Views.ViewGroup
+    {
+        public Android.Views.View.IOnClickListener NavigationOnClickListener { get; private set; }
+
+        public void SetNavigationOnClickListener(Android.Views.View.IOnClickListener listener) => NavigationOnClickListener = listener;
+    }
 }
 
 namespace Android.Support.V4.Widget

@@ -33,6 +33,10 @@ namespace DALSALIA.Tests
             Assert.Contains("Proceed to section selection?: Your pre-registered courses have been saved", screens[8]);
             Assert.Contains("== < Register Courses ==", screens[9]);
             Assert.Contains("> FIL101 | Filipino 1", screens[9]);
+
+            // A course's prerequisite, taken before, need not be selected with its co-requisite.
+            School.StartWith(data => data.Replace("\"requisite\": \"C:CS205\"", "\"requisite\": \"C:CS205,P:CS201\""));
+            Assert.Contains("Overwrite existing pre-registered courses?", Handset.Last(Handset.Run("menu", "tap 8", "tap 17")));
         }
 
         [Fact]
@@ -52,10 +56,11 @@ namespace DALSALIA.Tests
             Assert.Contains("[8] > GE106 | Readings in Philippine History | Lec/Lab Units: 3.0/0.0  Schedule:  NO SCHEDULE YET", courses);
 
             School.StartWith(data => data.Replace("\"password\": \"pass1234\", \"liabilities\": \"\"",
-                "\"password\": \"pass1234\", \"liabilities\": \"[2026-11-05<BR>Unreturned library book<BR>Office: Library<BR>Return the book@)\""));
+                "\"password\": \"pass1234\", \"liabilities\": \"[2026-11-05<BR>Unreturned library book<BR>Office: Library<BR>Return the book@)[2026-11-06<BR>Unpaid fee@)\""));
             var concern = Handset.Last(Handset.Run("menu", "tap 9"));
             Assert.Contains("IN ORDER TO PROCEED PLEASE FIRST RESOLVE THE FOLLOWING:", concern);
             Assert.Contains("Unreturned library book", concern);
+            Assert.Contains("Has existing issues/concerns please log-in to the ARIS Web Portal.", concern);
             Assert.DoesNotContain("CS202-R1", concern);
         }
 
@@ -78,6 +83,7 @@ namespace DALSALIA.Tests
 
             Assert.Contains("Delete Schedule?: MATH201-R1's schedule:", screens[3]);
             Assert.Contains("Schedule Deleted: Schedule for MATH201 deleted.", screens[4]);
+            Assert.Contains("(Save Transaction)", screens[4]);
             Assert.Contains("> MATH201 | Probability and Statistics | Lec/Lab Units: 3.0/0.0  Schedule:  NO SCHEDULE YET", screens[5]);
             Assert.Contains("(Save Transaction)", screens[5]);
         }

@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Threading.Tasks;
+using DALSALIA.Models;
 using DALSALIA.Utils;
 using DALSALIA.ViewModels;
 using DALSALIA.Views;
@@ -38,6 +39,36 @@ namespace DALSALIA.Tests
             await sections.LoadAll();
 
             Assert.Equal(new[] { "GE106-R1", "GE106-R3" }, sections.AvailableSections.Select(s => s.subjectCode).OrderBy(s => s));
+        }
+
+        [Fact]
+        public async Task GradesLoadedWhenNoneAreStoredReachTheGradesPage()
+        {
+            var realm = new RealmsManager();
+            Phone.SignIn(realm, "2022-10045", "jdelacruz");
+            await realm.Add(new StudentModel { Key = "jdelacruz2022-10045", id = "2022-10045", username = "jdelacruz", currentSchoolYear = "2026", currentSemester = "2" });
+            Xamarin.Essentials.Preferences.Set("HOST", new System.Uri(Constants.Endpoint.ROOT_URL).Authority);
+            var page = new GradesPageNew();
+            var list = page.FindByName<ListView>("GradesListView");
+
+            ((IPageController)page).SendAppearing();
+            for (var waited = 0; list.ItemsSource == null && waited < 10000; waited += 100)
+                await Task.Delay(100);
+
+            Assert.NotEmpty(list.ItemsSource);
+        }
+
+        [Fact]
+        public async Task GradesAndTheBalanceAreAskedForOnceWhenTheServerHasNone()
+        {
+            Phone.SignIn(new RealmsManager());
+            Xamarin.Essentials.Preferences.Set("HOST", new System.Uri(Constants.Endpoint.ROOT_URL).Authority);
+
+            new GradesViewModel().GetGrades();
+            new StudentBalanceViewModel();
+            await Task.Delay(3000);
+
+            Assert.InRange(School.Requests, 1, 4);
         }
 
         [Fact]

@@ -61,6 +61,8 @@ namespace DALSALIA.Tests
                 new Section { Course = "CS101-A" },
                 new Section { Course = "CS102-A" },
             }).Wait();
+            // A new manager's forced batch first drops the signed-in student's rows of its type.
+            new RealmsManager().Add(new RealmObject[] { new CourseGradesModel { Key = "g1", student = ana.id, Student = ana } }, true).Wait();
 
             realm.Drop(new CourseGradesModel()).Wait();
             Assert.Equal(new[] { "g2" }, realm._realm.All<CourseGradesModel>().Select(g => g.Key));

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using DALSALIA.ViewModels;
 using System.Security.Cryptography.X509Certificates;
@@ -18,11 +19,16 @@ namespace DALSALIA.Tests
         static WebApplication server;
         static int port;
 
+        /// <summary>The requests the server has answered since it last started.</summary>
+        public static int Requests;
+
         /// <summary>Every restart keeps the first one's port, so a phone's stored host stays valid.</summary>
         public static void Start(params string[] settings)
         {
             server?.StopAsync().Wait();
             server = ArisServer.Server.Build(settings.Append("--port=" + port).ToArray());
+            Requests = 0;
+            server.Use(async (context, next) => { Interlocked.Increment(ref Requests); await next(); });
             server.StartAsync().Wait();
             port = new System.Uri(server.Urls.First()).Port;
             Constants.Endpoint.ROOT_URL = server.Urls.First() + "/aris/";

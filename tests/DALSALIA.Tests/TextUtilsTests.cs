@@ -18,6 +18,8 @@ namespace DALSALIA.Tests
             Assert.Equal("3rd Year", TextUtils.GetYearLevel("3", true));
             Assert.Equal("Grade 11", TextUtils.GetYearLevel("11", true));
             Assert.Equal("S.Y. 2019-2020", TextUtils.GetSchoolYear("2019", true));
+            Assert.Equal("S.Y. 2026 - 2027 (2nd Semester)", new StudentModel { currentSchoolYear = "2026", currentSemester = "2" }.CurrentSchoolYearAndSemester);
+            Assert.Equal("S.Y. - - - (2nd Semester)", new StudentModel { currentSchoolYear = "", currentSemester = "2" }.CurrentSchoolYearAndSemester);
             Assert.Equal("RESOLVED", JsonConvert.DeserializeObject<IssueModel>("{\"stat\":\"2\"}").Status);
         }
 

@@ -205,8 +205,8 @@ namespace DALSALIA.Models
                     {
                         string[] liabData;
                         string liability;
-                        // A malformed entry is skipped and the counter does not advance, so the
-                        // numbering stays consecutive.
+                        // A malformed entry adds the notice below, unnumbered, and the counter does
+                        // not advance, so the numbering stays consecutive.
                         try
                         {
                             liabData = data.Split(delim2, StringSplitOptions.RemoveEmptyEntries);
@@ -224,6 +224,7 @@ namespace DALSALIA.Models
                         catch (Exception)
                         {
                             liability = "Has existing issues/concerns please log-in to the ARIS Web Portal.";
+                            text += (string.IsNullOrEmpty(text) ? "" : "\n\n") + liability;
                         }
                     }
                 }

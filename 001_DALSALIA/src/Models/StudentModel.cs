@@ -111,9 +111,9 @@ namespace DALSALIA.Models
             get
             {
                 // The second year is the first plus one, e.g. "2019" gives "S.Y. 2019 - 2020
-                // (...)". An empty first year shows as "-", and a non-numeric one falls back to
-                // the fixed second value.
-                return string.Format("S.Y. {0} - {1} ({2})", string.IsNullOrEmpty(currentSchoolYear) ? "-" : currentSchoolYear, int.TryParse(currentSchoolYear, out int nextSy) ? nextSy + 1: 45, TextUtils.GetSemester(currentSemester, true));
+                // (...)". An empty first year shows as "-", and so does the second year of an
+                // empty or non-numeric one.
+                return string.Format("S.Y. {0} - {1} ({2})", string.IsNullOrEmpty(currentSchoolYear) ? "-" : currentSchoolYear, int.TryParse(currentSchoolYear, out int nextSy) ? (nextSy + 1).ToString() : "-", TextUtils.GetSemester(currentSemester, true));
             }
         }
         public string CurrentSemesterAndSchoolYear

@@ -94,7 +94,7 @@ namespace DALSALIA.Utils
                         break;
                 }
             }
-            catch (TaskCanceledException x)
+            catch (OperationCanceledException x)
             {
                 Crashes.TrackError(x);
                 PageDialog.Toast(" Update Cancelled");
@@ -318,8 +318,8 @@ namespace DALSALIA.Utils
         {
             var addProgress = progressDialog != null;
 
-            // The "LatestGD" flag is checked here, but this method sets "LatestGradeModel". So
-            // this request goes out as "login" every time, unless other code sets "LatestGD".
+            // Until the first load has stored grade details ("LatestGD"), the request goes out as
+            // "login".
             if (!Preferences.ContainsKey("LatestGD"))
             {
                 source = "login";
@@ -387,7 +387,7 @@ namespace DALSALIA.Utils
                 }
                 await TextUtils.SetLatestUpdate(typeof(CourseGradeDetailModel).ToString());
                 token.ThrowIfCancellationRequested();
-                Preferences.Set("LatestGradeModel", true);
+                Preferences.Set("LatestGD", true);
             }
         }
 

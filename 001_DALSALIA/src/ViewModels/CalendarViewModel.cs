@@ -266,8 +266,9 @@ namespace DALSALIA.ViewModels
                                     break;
                                 }
                             }
-                            // addContinue is set even when no editable calendar matched, so the
-                            // later First() can throw into the outer catch.
+                            // addContinue is set even when no editable calendar matched; a single
+                            // day then shows "No calendar found", and a range throws on First()
+                            // into the outer catch.
                             addContinue = true;
 
                         }
@@ -316,8 +317,7 @@ namespace DALSALIA.ViewModels
                                 if (acceptedCalendarList != null)
                                 {
                                     // The loading indicator is shown once for the whole range and
-                                    // hidden only after the last day is saved; if that last day
-                                    // throws, it stays on screen.
+                                    // hidden after the last day is saved, or after the loop.
                                     if(!notified)
                                     {
                                         UserDialogs.Instance.ShowLoading("Saving ...");
@@ -357,6 +357,8 @@ namespace DALSALIA.ViewModels
                                         }
                             }
                         }
+                        // Hides the indicator when the last day failed or was already saved.
+                        UserDialogs.Instance.HideLoading();
 
                     }
                     else
@@ -381,7 +383,7 @@ namespace DALSALIA.ViewModels
 
                         if (await ValidateEvent(calendars.Result) == null)
                         {
-                            if (acceptedCalendarList != null)
+                            if (acceptedCalendarList.Any())
                             {
                                 
                                 androidCalendar = acceptedCalendarList.First();

@@ -61,13 +61,15 @@ namespace DALSALIA.ViewModels
             else
             {
                 // With nothing stored, this loads grade details and then grades in the background,
-                // and then calls itself again to rebuild from what was saved.
+                // and then, if grades were saved, calls itself again on the main thread to rebuild
+                // from them and tells the page that GradeGrouped changed.
                 var loader = new Loader();
                 Task.Run(async () =>
                 {
                     await loader.LoadGradeDetails(cancellationToken.Token, null, "refresh");
                     await loader.LoadGrades(cancellationToken.Token, null, "refresh");
-                    GetGrades();
+                    if (realm.GetCourseGrades().Any())
+                        Device.BeginInvokeOnMainThread(() => { GetGrades(); OnPropertyChanged(nameof(GradeGrouped)); });
                 });
             }
         }

@@ -101,9 +101,8 @@ namespace DALSALIA.ViewModels
                         new HomeMenuItem {Id = MenuItemType.Balance, Icon = ImageSource.FromResource("DALSALIA.Utils.img.Master_student_balance.png"), Title="Student Balance",Heading = "Information", ShowLine =true},
             };
 
-            // This check is case-sensitive ('S' only), while MainViewModel accepts either case, so
-            // a lowercase "s" id counts as senior high there but not here.
-            var isShs = studentModel.id[0].Equals('S');
+            // Either case counts as senior high, as in MainViewModel.
+            var isShs = char.ToUpper(studentModel.id[0]).Equals('S');
 
             // Enrollment items appear only for non-graduated, non-SHS, not-yet-enrolled students
             // whose menu allows both pre-registration and registration.

@@ -160,9 +160,9 @@ namespace DALSALIA.ViewModels
                             // selection.
                             if (parsed_requisite.ContainsKey("C"))
                             {
-                                // Every value in the parsed set is compared to selected course
-                                // ids, not only the one stored under "C".
-                                foreach (var requisite in parsed_requisite.Values)
+                                // Only the co-requisites ("C", "C2", ...) are compared to the
+                                // selected course ids; a prerequisite was taken before.
+                                foreach (var requisite in parsed_requisite.Where(r => r.Key.StartsWith("C")).Select(r => r.Value))
                                 {
                                     // A selected course is flagged once if any parsed requisite id
                                     // is missing from the selection; break stops checking its
@@ -461,7 +461,7 @@ namespace DALSALIA.ViewModels
             // empty list.
             if (realm.GetPreAdvisedCourses().Any())
             {
-                await realm.Drop(PreAdvisedCourses.First());
+                await realm.Drop(realm.GetPreAdvisedCourses().First());
             }
 
             PreAdvisedCourses.Clear();

@@ -510,7 +510,7 @@ namespace DALSALIA.ViewModels
                 if (regular)
                 {
                     UpdateList();
-                    HasUnsavedChanges();
+                    IsSaveVisible = HasUnsavedChanges();
                     await parent.DisplayAlert("Schedule Deleted", $"Schedule for {course.id} deleted.\nYou can now select a new schedule.", "OK");
                 }
             }
@@ -640,7 +640,7 @@ namespace DALSALIA.ViewModels
                     foreach (var course in PreRegisteredCourses)
                     {
                         var currentCourse = OriginalList.SingleOrDefault(c => c.course_id == course.id);
-                        if (currentCourse != null && !currentCourse.section.Equals(course.sectionCode))
+                        if (currentCourse != null && !Equals(currentCourse.section, course.sectionCode))
                         {
                             return true;
                         }

@@ -176,9 +176,7 @@ namespace DALSALIA.ViewModels
                 // The unit limit is read from the first pre-registered course, so this expects at
                 // least one; First throws on an empty list.
                 int defaultMaxUnits = preRegcourses.First().MaxUnitsAllowed;
-                // Units are cast to int before adding, so a block of 2.5 + 3 units counts as 5
-                // here.
-                int blockSectionUnits = (int)blockSection.Sum(c => c.TotalUnits);
+                double blockSectionUnits = blockSection.Sum(c => c.TotalUnits);
                 double preRegUnits = totalReg;
 
                 // For example 18 block units plus 6 already registered gives 24, rejected when the
@@ -586,8 +584,8 @@ namespace DALSALIA.ViewModels
 
                         var result = await apiManager.GetThatBlock(param);
 
-                        // Errors inside this parse block are swallowed, so a bad block reply
-                        // leaves the lists unchanged with no dialog.
+                        // An error inside this parse block leaves the lists unchanged and shows the
+                        // same dialog as a server error.
                         try
                         {
                             var blockSections = BlockSectionModel.FromJson(result.ToString());
@@ -596,6 +594,7 @@ namespace DALSALIA.ViewModels
                             {
                                 AvailableSections.Clear();
                                 AllBlockSections.Clear();
+                                BlockSectionsId.Clear();
 
                                 foreach (var item in blockSections)
                                 {
@@ -610,8 +609,6 @@ namespace DALSALIA.ViewModels
                                     }
 
                                     AvailableBlockSections[item.Key] = courses;
-                                    // BlockSectionsId is never cleared, so each reload appends the
-                                    // keys again.
                                     BlockSectionsId.Add(item.Key);
                                 }
 
@@ -632,8 +629,15 @@ namespace DALSALIA.ViewModels
 
                             }
                         }
-                        catch (Exception)
+                        catch (Exception ex)
                         {
+                            Crashes.TrackError(ex);
+
+                            await PageDialog.AlertAsync(
+                                    "Sorry for the inconvenience. We'll fix it as soon as possible.",
+                                    "Something is not right",
+                                    "Ok"
+                                    );
                         }
                         break;
                 }

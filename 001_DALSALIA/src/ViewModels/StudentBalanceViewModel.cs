@@ -501,8 +501,8 @@ namespace DALSALIA.ViewModels
 
             var data = realm.GetStudentBalance();
 
-            // With no cached data this starts a server load, which calls back into this method. If
-            // the load also stores nothing, each attempt triggers another load.
+            // With no cached data this starts a server load, which calls back into this method.
+            // While that load runs (IsBusy), finding nothing stored starts no further load.
             if(data != null && data.Any())
             {
                 // Replacing the instance does not raise a property change, so a view bound to the
@@ -553,7 +553,7 @@ namespace DALSALIA.ViewModels
                 // is null.
                 OtherPaymentDetails = new ObservableCollection<StudentBalanceModel>(data.Where(s => s.type != "enroll" && s.type != "debit"));
             }
-            else
+            else if (!IsBusy)
             {
                 LoadDataCommand.Execute(null);
             }

@@ -76,7 +76,7 @@ namespace DALSALIA.Views
             String initials = TextUtils.GetInitials(viewmodel.StudentName);
 
             // BackgroundCircleTint
-            SKPaint bgTint = new SKPaint
+            using SKPaint bgTint = new SKPaint
             {
                 Style = SKPaintStyle.StrokeAndFill,
                 Color = Color.FromHex("#E6E6E6").ToSKColor(),
@@ -84,7 +84,7 @@ namespace DALSALIA.Views
             };
             canvas.DrawCircle(info.Width / 2, info.Height / 2 - 10, 100, bgTint);
 
-            SKPaint textPaint = new SKPaint
+            using SKPaint textPaint = new SKPaint
             {
                 Color = SKColors.White,
                 Typeface = SKTypeface.FromFamilyName("Arial", SKTypefaceStyle.Bold)

@@ -86,28 +86,16 @@ namespace DALSALIA.Views {
                 RootPage.viewModel.RefreshInfo.Execute(null);
 
 
-                RootPage.IsPresentedChanged += (object sender, EventArgs e) =>
-                {
-                    var items = (sender as MasterDetailPage).Detail.Navigation.NavigationStack;
-                    try
-                    {
-                        // The top of the detail stack is the last item. An empty stack or a null
-                        // Title ends in the catch, and the activities stay as they are.
-                        if (items[items.Count-1].Title.Equals("Calendar of Activities"))
-                        {
-                            viewModel.ClearActivites();
-                        }
-                    }
-                    catch (Exception)
-                    {
-
-                    }
-                };
+                // Removed first, so each appearance leaves one handler and not one more.
+                RootPage.IsPresentedChanged -= Handle_Test;
+                RootPage.IsPresentedChanged += Handle_Test;
 
         }
         
         private void Handle_Test(object sender, System.EventArgs e) {
             var items = (sender as MasterDetailPage).Detail.Navigation.NavigationStack;
+            // The top of the detail stack is the last item. An empty stack or a null Title ends
+            // in the catch, and the activities stay as they are.
             try {
                 if (items[(items.Count - 1)].Title.Equals("Calendar of Activities")) {
                     this.viewModel.ClearActivites();

@@ -78,7 +78,7 @@ namespace DALSALIA.Views
             }
             viewModel.UpdateGradesInfo();
 
-            Placeholder.IsVisible |= !viewModel.CourseGrades.Any();
+            Placeholder.IsVisible = !viewModel.CourseGrades.Any();
 
             if (Placeholder.IsVisible)
             {

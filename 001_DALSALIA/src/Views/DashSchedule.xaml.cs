@@ -97,7 +97,7 @@ namespace DALSALIA.Views
             if (!viewModel.CoursesForToday.Any())
                 await viewModel.GetSchedule();
             viewModel.UpdateSchedInfo();
-            Placeholder.IsVisible |= !viewModel.CoursesForToday.Any();
+            Placeholder.IsVisible = !viewModel.CoursesForToday.Any();
             if (Placeholder.IsVisible)
             {
                 PlaceHolderImage.AnchorX = 0.5;

@@ -42,11 +42,12 @@ namespace DALSALIA.Views
             if (!e.Url.Contains("https"))
             {
                 // Phone and mail links are cancelled here and handed to the system dialer or mail
-                // app; any other non-https URL loads in the view unchanged.
+                // app, and the view stays on its page; any other non-https URL loads in the view
+                // unchanged. A cancelled navigation raises no Navigated, so the spinner ends here.
                 if (e.Url.Contains("tel:") || e.Url.Contains("mailto"))
                 {
                     e.Cancel = true;
-                    MainWebView.GoBack();
+                    PullToRefresh.IsRefreshing = false;
                     Device.OpenUri(new Uri(e.Url));
                 }
                 return;
@@ -58,6 +59,7 @@ namespace DALSALIA.Views
             {
                 Device.OpenUri(new Uri(e.Url));
                 e.Cancel = true;
+                PullToRefresh.IsRefreshing = false;
                 return;
             }
 
@@ -67,6 +69,7 @@ namespace DALSALIA.Views
             {
                 Device.OpenUri(new Uri(e.Url));
                 e.Cancel = true;
+                PullToRefresh.IsRefreshing = false;
             }
         }
         void WebviewNavigated(object sender, WebNavigatedEventArgs e)
@@ -78,7 +81,7 @@ namespace DALSALIA.Views
             {
                 MainWebView.GoBack();
             }
-            else if (!uriSplit[2].Equals("www.campus.example") && !uriSplit[2].Equals("m.campus.example") && !uriSplit[2].Equals("campus.example"))
+            else if (uriSplit.Length < 3 || !uriSplit[2].Equals("www.campus.example") && !uriSplit[2].Equals("m.campus.example") && !uriSplit[2].Equals("campus.example"))
             {
                 MainWebView.GoBack();
             }
@@ -107,7 +110,8 @@ namespace DALSALIA.Views
                 // empty.
                 history.Add(e.Url);
             }
-            // Runs on every path to end the spinner started in WebviewNavigating.
+            // Runs on every path of a navigation that was not cancelled, to end the spinner
+            // started in WebviewNavigating.
             PullToRefresh.IsRefreshing = false;
         }
         void FilterWebsite(string uri)

@@ -97,7 +97,7 @@ namespace DALSALIA.Views
 				}
 				catch (Exception e)
 				{
-
+					ComponentList.EndRefresh();
 				}
 			}
 		}

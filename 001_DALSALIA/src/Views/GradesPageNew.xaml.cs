@@ -23,6 +23,12 @@ namespace DALSALIA.Views
             NavigationPage.SetHasBackButton(this, true);
 
             Analytics.TrackEvent("View Grades");
+            // Grades the view model loads in the background, when none were stored, show here.
+            viewModel.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == nameof(viewModel.GradeGrouped))
+                    GradesListView.ItemsSource = viewModel.GradeGrouped;
+            };
 
             GradesListView.ItemSelected += async (sender, e) =>
             {

@@ -42,7 +42,7 @@ namespace DALSALIA.Views
             // The footer binds to "." and so shows this groupModel.
             BindingContext = groupModel;
 
-            Notif.IsVisible = false;
+            Notif.IsVisible = true;
             MainListView.IsVisible = false;
 
             MainListView.RefreshCommand = new Command(async () =>

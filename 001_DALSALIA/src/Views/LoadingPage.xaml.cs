@@ -24,7 +24,7 @@ namespace DALSALIA.Views
         {
             viewModel.bar = pBar;
 
-            pBar.PropertyChanging += UpdatePText;
+            pBar.PropertyChanged += UpdatePText;
             textualInfo.PropertyChanging += TextChanging;
             textualInfo.PropertyChanged += TextChanged;
         }

@@ -81,13 +81,13 @@ namespace DALSALIA.Views {
             SKCanvas canvas = args.Surface.Canvas;
             canvas.Clear();
             string initials = TextUtils.GetInitials(viewModel.FullName);
-            var circlePaint = new SKPaint {
+            using var circlePaint = new SKPaint {
                 Style = SKPaintStyle.StrokeAndFill,
                 Color = Color.FromHex("#E6E6E6").ToSKColor(),
                 StrokeWidth = 0.1f * info.Height
             };
             canvas.DrawCircle(info.Width / 2, info.Height / 2, 100f, circlePaint);
-            var textPaint = new SKPaint {
+            using var textPaint = new SKPaint {
                 Color = SKColors.White,
                 Typeface = SKTypeface.FromFamilyName("Arial", SKTypefaceStyle.Bold)
             };

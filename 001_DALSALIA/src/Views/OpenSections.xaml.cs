@@ -39,6 +39,7 @@ namespace DALSALIA.Views
             if (string.IsNullOrWhiteSpace(e.NewTextValue))
             {
                 SectionsList.ItemsSource = viewModel.AvailableSections;
+                SectionsList.ItemAppearing -= Handle_ItemAppearing;
                 SectionsList.ItemAppearing += Handle_ItemAppearing;
                 return;
             }
@@ -50,6 +51,7 @@ namespace DALSALIA.Views
             if (newLista.Any())
             {
                 SectionsList.ItemsSource = newLista;
+                SectionsList.ItemAppearing -= Handle_ItemAppearing;
                 SectionsList.ItemAppearing += Handle_ItemAppearing;
             }
             else
@@ -68,7 +70,7 @@ namespace DALSALIA.Views
 
         void ScrollToTop()
         {
-            if (SectionsList.ItemsSource is ObservableCollection<OpenSectionsModel> oc)
+            if (SectionsList.ItemsSource is System.Collections.Generic.IEnumerable<OpenSectionsModel> oc)
             {
                 if (oc.Any())
                 {

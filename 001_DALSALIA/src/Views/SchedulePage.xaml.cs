@@ -150,8 +150,7 @@ namespace DALSALIA.Views
                     GridParent.Children.Add(new BoxView { BackgroundColor = Color.FromHex(BgColor), Margin = new Thickness(1, 0, 0, 0) }, z, z + 1, sTime, eTime);
                     GridParent.Children.Add(new Label { Text = slplaceholder.id + "\n" + slplaceholder.section, FontSize = TextSize, HorizontalTextAlignment = TextAlignment.Center, VerticalTextAlignment = TextAlignment.Center, FontAttributes = FontAttributes.Bold, TextColor = Color.FromHex(FontColor), Margin = new Thickness(3, 0, 3, 0) }, z, sTime);
                     // Blocks longer than two rows get a white shaft spanning from below the label
-                    // row to the end row; shorter blocks get a shaft confined to the single row
-                    // under the label.
+                    // row to the end row; shorter blocks get a shaft confined to their last row.
                     if ((eTime - sTime) > 2)
                     {
                         GridParent.Children.Add(new Image { Source = arrowHeadSource, Aspect = Aspect.AspectFill, VerticalOptions = LayoutOptions.EndAndExpand, Margin = new Thickness(0, 0, 0, 5) }, z, eTime - 1);
@@ -160,7 +159,7 @@ namespace DALSALIA.Views
                     else
                     {
                         GridParent.Children.Add(new Image { Source = arrowHeadSource, Aspect = Aspect.AspectFill, VerticalOptions = LayoutOptions.EndAndExpand, Margin = new Thickness(0, 0, 0, 5) }, z, eTime - 1);
-                        GridParent.Children.Add(new BoxView { BackgroundColor = Color.White, Margin = new Thickness(marginVal, 0, marginVal, 25) }, z, sTime + 1);
+                        GridParent.Children.Add(new BoxView { BackgroundColor = Color.White, Margin = new Thickness(marginVal, 0, marginVal, 25) }, z, eTime - 1);
                     }
                     // The grid fades out and back in after each new block, so the blocks appear
                     // one at a time.

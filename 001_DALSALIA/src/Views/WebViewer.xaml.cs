@@ -39,17 +39,21 @@ namespace DALSALIA.Views
                         // The page is fetched a second time with its own request, apart from the
                         // WebView, only to read the title; failures of either fetch leave the
                         // title unchanged.
-                        string html = new System.IO.StreamReader(request.EndGetResponse(result).GetResponseStream()).ReadToEnd();
+                        string html;
+                        using (var response = request.EndGetResponse(result))
+                        using (var reader = new System.IO.StreamReader(response.GetResponseStream()))
+                            html = reader.ReadToEnd();
 
                         string[] _titleSplitHelper1 = { "<title>", "<title id=\"pageTitle\">", "</title>"};
                         string[] _titlePending = html.Split(_titleSplitHelper1, StringSplitOptions.None);
+                        // Index 1 is the text after the first opening title tag; a page with no
+                        // title tag gives a one-element array, the index throws and is swallowed
+                        // below.
+                        string _title = _titlePending[1];
 
                         Device.BeginInvokeOnMainThread(() =>
                         {
-                            // Index 1 is the text after the first opening title tag; a page with
-                            // no title tag gives a one-element array, the index throws and is
-                            // swallowed below.
-                            Title.Text = _titlePending[1];
+                            Title.Text = _title;
                         });
 
                     }
@@ -96,9 +100,12 @@ namespace DALSALIA.Views
 
         protected override bool OnBackButtonPressed()
         {
-            // The browser steps back and the base handler still runs, so the page may also be
-            // popped.
-            ViewHolder.GoBack();
+            // The browser steps back while it has history; only then is the page left.
+            if (ViewHolder.CanGoBack)
+            {
+                ViewHolder.GoBack();
+                return true;
+            }
 
             return base.OnBackButtonPressed();
         }

@@ -64,12 +64,12 @@ namespace DALSALIA.Droid.Renderers
             // MasterDetailPageRenderer in the AppCompat platform derives from DrawerLayout, so
             // this cast gives the drawer the listener opens.
             var detail_layout = detailRenderer as DrawerLayout;
-            Android.Widget.Toolbar toolbar = null;
+            Android.Support.V7.Widget.Toolbar toolbar = null;
             // Only the first Toolbar among direct children is used. If there is none, no listener
             // is set.
             for (int child = 0; child < ChildCount; child++)
             {
-                toolbar = GetChildAt(child) as Android.Widget.Toolbar;
+                toolbar = GetChildAt(child) as Android.Support.V7.Widget.Toolbar;
                 if (toolbar != null)
                     break;
             }

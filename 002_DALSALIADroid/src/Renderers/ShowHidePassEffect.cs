@@ -41,9 +41,9 @@ namespace DALSALIA.Droid.Renderers
             {
                 EditText editText = (EditText)v;
 
-                // Index 2 is the right-hand drawable. With Right 600 and an icon 48 wide, a lift
-                // at RawX 552 or more counts as an icon tap.
-                if (e.RawX >= (editText.Right - editText.GetCompoundDrawables()[2].Bounds.Width()))
+                // Index 2 is the right-hand drawable. With Width 600 and an icon 48 wide, a lift
+                // at X 552 or more, within the field, counts as an icon tap.
+                if (e.GetX() >= (editText.Width - editText.GetCompoundDrawables()[2].Bounds.Width()))
                 {
                     // A null TransformationMethod means the text is visible, so this tap masks it
                     // again.
