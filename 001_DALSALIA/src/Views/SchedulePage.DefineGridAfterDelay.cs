@@ -18,7 +18,7 @@ namespace DALSALIA.Views {
         /// Fire-and-forget async void: callers cannot await it, and an exception from
         /// GridDefinitions is not returned to any caller.
         /// </summary>
-        private async void xa() {
+        private async void DefineGridAfterDelay() {
             // Grid rows and columns are built only after this half-second delay.
             await Task.Delay(500);
             GridDefinitions();
