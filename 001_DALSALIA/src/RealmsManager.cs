@@ -615,11 +615,11 @@ namespace DALSALIA
         }
 
         //Use this method to drop all records of the given type
-        public void DropAll(Type rtypez)
+        public void DropAll(Type type)
         {
             // Only Section and CourseGradesModel are handled. Any other type passed in removes
             // nothing.
-            if (rtypez.Equals(typeof(Section)))
+            if (type.Equals(typeof(Section)))
             {
                 var courses = _realm.All<Section>();
                 if (courses.ToList().Any())
@@ -630,7 +630,7 @@ namespace DALSALIA
                     });
                 }
             }
-            else if (rtypez.Equals(typeof(CourseGradesModel)))
+            else if (type.Equals(typeof(CourseGradesModel)))
             {
                 var courses = _realm.All<CourseGradesModel>();
                 if (courses.ToList().Any())
@@ -648,8 +648,8 @@ namespace DALSALIA
         {
             // Records whose LastUpdated differs from latestUpdate are removed, which keeps only
             // the most recent server snapshot. That matches the stamp filters in the read methods.
-            var rtypez = typeof(T);
-            if (rtypez.Equals(typeof(CourseSchedule)))
+            var type = typeof(T);
+            if (type.Equals(typeof(CourseSchedule)))
             {
                 try
                 {
@@ -661,7 +661,7 @@ namespace DALSALIA
                     Crashes.TrackError(e);
                 }
             }
-            else if (rtypez.Equals(typeof(SchoolCalendarModel)))
+            else if (type.Equals(typeof(SchoolCalendarModel)))
             {
                 try
                 {
@@ -683,7 +683,7 @@ namespace DALSALIA
                     Crashes.TrackError(e);
                 }
             }
-            else if (rtypez.Equals(typeof(StudentBalanceModel)))
+            else if (type.Equals(typeof(StudentBalanceModel)))
             {
                 try
                 {
@@ -713,9 +713,9 @@ namespace DALSALIA
             // What gets removed depends on the type: some types are scoped to the current student
             // and others are cleared entirely. The student scope comes from the ids set by the
             // last GetStudent call.
-            var rtypez = item.GetType();
+            var type = item.GetType();
 
-            if (rtypez.Equals(typeof(CourseSchedule)))
+            if (type.Equals(typeof(CourseSchedule)))
             {
                 var course = _realm.All<CourseSchedule>()
                     .Where(c => c.student == currentUserId && 
@@ -728,7 +728,7 @@ namespace DALSALIA
                     });
                 }
             }
-            else if (rtypez.Equals(typeof(Section)))
+            else if (type.Equals(typeof(Section)))
             {
                 // Removes every stored section sharing the given item's course code, whichever
                 // student it came from.
@@ -749,7 +749,7 @@ namespace DALSALIA
 
                 }
             }
-            else if (rtypez.Equals(typeof(CourseGradesModel)))
+            else if (type.Equals(typeof(CourseGradesModel)))
             {
                 var course = _realm.All<CourseGradesModel>()
                     .Where(c => c.student == currentUserId && 
@@ -762,7 +762,7 @@ namespace DALSALIA
                     });
                 }
             }
-            else if (rtypez.Equals(typeof(CourseGradeDetailModel)))
+            else if (type.Equals(typeof(CourseGradeDetailModel)))
             {
                 // Grade details are cleared for all students, not just the current one.
                 var course = _realm.All<CourseGradeDetailModel>();
@@ -774,7 +774,7 @@ namespace DALSALIA
                     });
                 }
             }
-            else if (rtypez.Equals(typeof(StudentBalanceModel)))
+            else if (type.Equals(typeof(StudentBalanceModel)))
             {
                 var account = _realm.All<StudentBalanceModel>()
                     .Where(c => 
@@ -789,7 +789,7 @@ namespace DALSALIA
                     });
                 }
             }
-            else if (rtypez.Equals(typeof(OpenSectionsModel)))
+            else if (type.Equals(typeof(OpenSectionsModel)))
             {
                 // Open sections are shared data, so all of them are cleared.
                 var sections = _realm.All<OpenSectionsModel>();
@@ -801,7 +801,7 @@ namespace DALSALIA
                     });
                 }
             }
-            else if (rtypez.Equals(typeof(PreAdvisedModel)))
+            else if (type.Equals(typeof(PreAdvisedModel)))
             {
                 // Pre-advised and pre-registered rows are matched by studentID only.
                 var sections = _realm.All<PreAdvisedModel>().Where(c => c.studentID == currentUserId);
@@ -813,7 +813,7 @@ namespace DALSALIA
                     });
                 }
             }
-            else if (rtypez.Equals(typeof(PreRegisteredCourseModel)))
+            else if (type.Equals(typeof(PreRegisteredCourseModel)))
             {
                 var sections = _realm.All<PreRegisteredCourseModel>().Where(c => c.studentID == currentUserId);
                 if (sections.ToList().Any())

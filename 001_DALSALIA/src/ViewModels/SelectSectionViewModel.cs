@@ -105,10 +105,9 @@ namespace DALSALIA.ViewModels
                     {
                         // Looks the item up by subject code, so with repeated codes in one group
                         // only the first match is changed.
-                        var _mockItem = blockSection.First(c => c.subjectCode == _section.subjectCode);
-                        int _row = blockSection.IndexOf(_mockItem);
+                        var _item = blockSection.First(c => c.subjectCode == _section.subjectCode);
+                        int _row = blockSection.IndexOf(_item);
 
-                        var _item = _mockItem;
                         _item.IsVisible = IsSameItem ? !_item.IsVisible : IsVisible;
                         _item.ShowMore = true;
 
@@ -116,7 +115,7 @@ namespace DALSALIA.ViewModels
 
                         // Removing and reinserting at the same index raises collection change
                         // events so the list view redraws the row.
-                        blockSection.Remove(_mockItem);
+                        blockSection.Remove(_item);
                         blockSection.Insert(_row, _item);
                     }
 
@@ -218,11 +217,11 @@ namespace DALSALIA.ViewModels
                             // course before that call.
                             currentCourse = course;
 
-                            var _section_ = (allCourses.FirstOrDefault(c => c.subjectId == course.id));
+                            var courseSection = allCourses.FirstOrDefault(c => c.subjectId == course.id);
                             // Block mode skips the server section check and conflict prompt in
                             // UpdateCourse and saves directly.
-                            if (_section_ != null)
-                            { await UpdateCourse(_section_, parent, Mode.Normal, SectionType.Block); }
+                            if (courseSection != null)
+                            { await UpdateCourse(courseSection, parent, Mode.Normal, SectionType.Block); }
                         }
 
                         await parent.Navigation.PopAsync();
@@ -287,12 +286,12 @@ namespace DALSALIA.ViewModels
 
             GroupedSections<string, OpenSectionsModel> group = AllBlockSections.Where(c => c.Key == section).FirstOrDefault();
             // Remove then Insert at the same index forces the list to redraw the changed item.
-            var mockCourses = group.Where(c => c.subjectCode == sec_code.subjectCode).FirstOrDefault();
+            var course = group.Where(c => c.subjectCode == sec_code.subjectCode).FirstOrDefault();
 
-            int index = group.IndexOf(mockCourses);
+            int index = group.IndexOf(course);
 
-            group.Remove(mockCourses);
-            group.Insert(index, mockCourses);
+            group.Remove(course);
+            group.Insert(index, course);
         }
 
         #region Load Sections Commands

@@ -110,14 +110,14 @@ namespace DALSALIA.Views
 
         void Handle_ItemAppearing(object sender, ItemVisibilityEventArgs e)
         {
-            ObservableCollection<CourseGradesModel> itemListExample = this.viewModel.CourseGrades;
-            int itemAppearedIdx = itemListExample.IndexOf((CourseGradesModel)e.Item);
+            ObservableCollection<CourseGradesModel> courseGrades = this.viewModel.CourseGrades;
+            int itemAppearedIdx = courseGrades.IndexOf((CourseGradesModel)e.Item);
             if (_maxInitIdx == 0)
             {
                 _maxInitIdx = itemAppearedIdx;
             }
 
-            _lastItemAppearedIdx = itemListExample.IndexOf((CourseGradesModel)e.Item);
+            _lastItemAppearedIdx = courseGrades.IndexOf((CourseGradesModel)e.Item);
         }
 
         public void ShowAll(object sender, EventArgs e)

@@ -86,7 +86,7 @@ namespace DALSALIA.Views
 
         private async Task PopulateCells()
         {
-            var z = 0;
+            var day = 0;
             // The grid is hidden straight away so that half-built blocks are not visible before
             // the first fade-in.
             await GridParent.FadeTo(0, 1);
@@ -98,8 +98,8 @@ namespace DALSALIA.Views
             {
                 if (Device.Idiom == TargetIdiom.Tablet)
                 {
-                    var idkval = Width / 8;
-                    marginVal = idkval * (0.2);
+                    var columnWidth = Width / 8;
+                    marginVal = columnWidth * (0.2);
                 }
                 else
                 {
@@ -124,42 +124,42 @@ namespace DALSALIA.Views
             List<string> Occupied = new List<string>();
             var countdisp = 0;
 
-            foreach (var slplaceholder in scheduleModel.Schedules)
+            foreach (var schedule in scheduleModel.Schedules)
             {
-                if (!courseCode.Contains(slplaceholder.code))
+                if (!courseCode.Contains(schedule.code))
                 {
-                    courseCode.Add(slplaceholder.code);
+                    courseCode.Add(schedule.code);
                 }
 
                 // The colour is picked by the order in which a course code first appears, so each
                 // course keeps one colour across all its blocks; more distinct codes than entries
                 // in ColorList would index past the end and throw.
-                BgColor = ColorUtils.ColorList.ToList()[courseCode.IndexOf(slplaceholder.code)].Value;
+                BgColor = ColorUtils.ColorList.ToList()[courseCode.IndexOf(schedule.code)].Value;
 
-                z = TextUtils.GetDayEquivalent(slplaceholder.DayCode);
-                var sTime = GetRow(slplaceholder.StartTime);
-                var eTime = GetRow(slplaceholder.EndTime);
+                day = TextUtils.GetDayEquivalent(schedule.DayCode);
+                var sTime = GetRow(schedule.StartTime);
+                var eTime = GetRow(schedule.EndTime);
                 // The key joins day, start row and end row with no separator, so different triples
                 // can produce the same string (day 1, rows 12 and 3 versus day 11, rows 2 and 3);
                 // a block that collides this way is skipped as a duplicate.
-                var string_build = z + "" + sTime + "" + eTime;
-                if (!Occupied.Contains(string_build))
+                var slotKey = day + "" + sTime + "" + eTime;
+                if (!Occupied.Contains(slotKey))
                 {
-                    Occupied.Add(string_build);
+                    Occupied.Add(slotKey);
                     countdisp++;
-                    GridParent.Children.Add(new BoxView { BackgroundColor = Color.FromHex(BgColor), Margin = new Thickness(1, 0, 0, 0) }, z, z + 1, sTime, eTime);
-                    GridParent.Children.Add(new Label { Text = slplaceholder.id + "\n" + slplaceholder.section, FontSize = TextSize, HorizontalTextAlignment = TextAlignment.Center, VerticalTextAlignment = TextAlignment.Center, FontAttributes = FontAttributes.Bold, TextColor = Color.FromHex(FontColor), Margin = new Thickness(3, 0, 3, 0) }, z, sTime);
+                    GridParent.Children.Add(new BoxView { BackgroundColor = Color.FromHex(BgColor), Margin = new Thickness(1, 0, 0, 0) }, day, day + 1, sTime, eTime);
+                    GridParent.Children.Add(new Label { Text = schedule.id + "\n" + schedule.section, FontSize = TextSize, HorizontalTextAlignment = TextAlignment.Center, VerticalTextAlignment = TextAlignment.Center, FontAttributes = FontAttributes.Bold, TextColor = Color.FromHex(FontColor), Margin = new Thickness(3, 0, 3, 0) }, day, sTime);
                     // Blocks longer than two rows get a white shaft spanning from below the label
                     // row to the end row; shorter blocks get a shaft confined to their last row.
                     if ((eTime - sTime) > 2)
                     {
-                        GridParent.Children.Add(new Image { Source = arrowHeadSource, Aspect = Aspect.AspectFill, VerticalOptions = LayoutOptions.EndAndExpand, Margin = new Thickness(0, 0, 0, 5) }, z, eTime - 1);
-                        GridParent.Children.Add(new BoxView { BackgroundColor = Color.White, Margin = new Thickness(marginVal, 0, marginVal, 25) }, z, z + 1, sTime + 1, eTime);
+                        GridParent.Children.Add(new Image { Source = arrowHeadSource, Aspect = Aspect.AspectFill, VerticalOptions = LayoutOptions.EndAndExpand, Margin = new Thickness(0, 0, 0, 5) }, day, eTime - 1);
+                        GridParent.Children.Add(new BoxView { BackgroundColor = Color.White, Margin = new Thickness(marginVal, 0, marginVal, 25) }, day, day + 1, sTime + 1, eTime);
                     }
                     else
                     {
-                        GridParent.Children.Add(new Image { Source = arrowHeadSource, Aspect = Aspect.AspectFill, VerticalOptions = LayoutOptions.EndAndExpand, Margin = new Thickness(0, 0, 0, 5) }, z, eTime - 1);
-                        GridParent.Children.Add(new BoxView { BackgroundColor = Color.White, Margin = new Thickness(marginVal, 0, marginVal, 25) }, z, eTime - 1);
+                        GridParent.Children.Add(new Image { Source = arrowHeadSource, Aspect = Aspect.AspectFill, VerticalOptions = LayoutOptions.EndAndExpand, Margin = new Thickness(0, 0, 0, 5) }, day, eTime - 1);
+                        GridParent.Children.Add(new BoxView { BackgroundColor = Color.White, Margin = new Thickness(marginVal, 0, marginVal, 25) }, day, eTime - 1);
                     }
                     // The grid fades out and back in after each new block, so the blocks appear
                     // one at a time.
