@@ -188,7 +188,7 @@ namespace DALSALIA.ViewModels
                     {
                         if (c.IsCredited)
                         {
-                            if (double.Parse(c.PointGrade) <= 3)
+                            if (double.Parse(c.PointGrade) <= Constants.LOWEST_PASSING_PG)
                             {
                                 totalUnits += c.TotalUnits;
                             }
@@ -217,7 +217,7 @@ namespace DALSALIA.ViewModels
                     {
                         if (c.IsCredited)
                         {
-                            if (double.Parse(c.PointGrade) >= 5 && double.Parse(c.PointGrade) < 6)
+                            if (double.Parse(c.PointGrade) >= Constants.FAILED_PG && double.Parse(c.PointGrade) < Constants.OFF_DROPPED_PG)
                             {
                                 totalUnits += c.TotalUnits;
                             }
@@ -239,7 +239,7 @@ namespace DALSALIA.ViewModels
                 // A course counts when its finals grade is empty or its point grade is exactly 4;
                 // the point grade is parsed without a guard, so an empty or non-numeric one throws
                 // once the finals grade is present.
-                if (string.IsNullOrEmpty(c.finalsGrade) || double.Parse(c.PointGrade)== 4)
+                if (string.IsNullOrEmpty(c.finalsGrade) || double.Parse(c.PointGrade)== Constants.INC_PG)
                 {
                     totalUnits += c.TotalUnits;
                 }
@@ -255,7 +255,7 @@ namespace DALSALIA.ViewModels
                 {
                     // Dropped covers 6 up to but not including 7; 7 and above belong to
                     // UnOffDropped, so no course is counted twice.
-                    if (double.Parse(c.PointGrade)>= 6 && double.Parse(c.PointGrade) < 7)
+                    if (double.Parse(c.PointGrade)>= Constants.OFF_DROPPED_PG && double.Parse(c.PointGrade) < Constants.UNOFF_DROPPED_PG)
                     {
                         totalUnits += c.TotalUnits;
                     }
@@ -270,7 +270,7 @@ namespace DALSALIA.ViewModels
             {
                 if (!string.IsNullOrEmpty(c.PointGrade))
                 {
-                    if (double.Parse(c.PointGrade)>= 7)
+                    if (double.Parse(c.PointGrade)>= Constants.UNOFF_DROPPED_PG)
                     {
                         totalUnits += c.TotalUnits;
                     }

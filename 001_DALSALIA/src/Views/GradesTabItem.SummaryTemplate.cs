@@ -10,7 +10,7 @@ namespace DALSALIA.Views
 		{
 			internal object LoadDataTemplate()
 			{
-				var textColor = Color.FromRgb(149, 149, 149);
+				var textColor = SubtleTextColor;
 				INameScope nameScope = new NameScope();
 
 				var footerGrid = new Grid
@@ -54,7 +54,7 @@ namespace DALSALIA.Views
 				var separator = new BoxView
 				{
 					HeightRequest = 1,
-					BackgroundColor = Color.FromRgb(178, 178, 181)
+					BackgroundColor = DividerColor
 				};
 				stack.Children.Add(separator);
 

@@ -68,7 +68,7 @@ namespace DALSALIA.Views {
                 return;
             }
             _userTapped = true;
-            await RootPage.NavigateFromMenu(11);
+            await RootPage.NavigateFromMenu((int)MenuItemType.AccountDetails);
             _userTapped = false;
         }
 
@@ -101,7 +101,7 @@ namespace DALSALIA.Views {
         }
 
         public async void Logout(object sender, EventArgs e) {
-            await RootPage.NavigateFromMenu(6);
+            await RootPage.NavigateFromMenu((int)MenuItemType.Logout);
         }
     }
 }

@@ -106,7 +106,7 @@ namespace DALSALIA.Views
                     // This ratio works out to 0.028, so a width of 1242 gives a margin of about
                     // 34.8, and the second line adds nothing at exactly 1242 while widening it on
                     // narrower screens.
-                    var divval = Math.Round((((double)22 / (double)1366) * (double)38) / (double)22, 3);
+                    var divval = Math.Round(22.0 / 1366 * 38 / 22, 3);
                     marginVal = Width * divval;
                     marginVal += marginVal - (marginVal * (Width / 1242));
                 }
@@ -114,7 +114,7 @@ namespace DALSALIA.Views
             else if (Device.RuntimePlatform == Device.Android)
             {
 
-                var divval = Math.Round((((double)22 / (double)1366) * (double)38) / (double)22, 3);
+                var divval = Math.Round(22.0 / 1366 * 38 / 22, 3);
                 marginVal = Width * divval;
                 marginVal += marginVal - (marginVal * (Width / 1242));
             }
