@@ -17,7 +17,7 @@ namespace DALSALIA.Droid.Renderers
             // 0, 2, 1 and that view's background is cleared.
             if (e.OldElement == null)
             {
-                ((ViewGroup)((ViewGroup)((ViewGroup)Control.GetChildAt(0) as LinearLayout).GetChildAt(2) as LinearLayout).GetChildAt(1) as LinearLayout).Background = null;
+                (((Control.GetChildAt(0) as LinearLayout).GetChildAt(2) as LinearLayout).GetChildAt(1) as LinearLayout).Background = null;
             }
         }
     }

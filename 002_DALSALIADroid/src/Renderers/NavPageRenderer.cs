@@ -100,7 +100,7 @@ namespace DALSALIA.Droid.Renderers
                                                   new int[] { global::Android.Graphics.Color.Transparent.ToArgb(), global::Android.Graphics.Color.Gray.ToArgb() });
                     gd.SetCornerRadius(0f);
                     content.Foreground = gd;
-                    toolbar.Elevation = Convert.ToInt32(4);
+                    toolbar.Elevation = 4;
                 }
                 else
                 {
